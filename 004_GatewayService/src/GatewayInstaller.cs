@@ -1,0 +1,156 @@
+using GatewayCommon.Configuration;
+using GatewayCommon.Helper;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.Diagnostics;
+using System.Linq;
+using System.ServiceProcess;
+
+namespace GatewayService
+{
+    /// <summary>
+    /// RunInstaller(true) lets InstallUtil find this installer. The service is first registered to
+    /// run as LocalSystem; OnAfterInstall may then switch it to the account in the configuration
+    /// file.
+    /// </summary>
+    [RunInstaller(true)]
+    /// <summary>
+    /// Gateway Installer for Windows Services
+    /// </summary>
+    public class GatewayInstaller : System.Configuration.Install.Installer
+    {
+        ServiceInstaller serviceInstaller;
+
+        ServiceProcessInstaller processInstaller;
+
+        private IContainer components;
+
+        public GatewayInstaller()
+            : base()
+        {
+            InitializeComponent();
+
+            BeforeInstall += new InstallEventHandler(GatewayInstaller_BeforeInstall);
+
+            processInstaller = new ServiceProcessInstaller();
+            serviceInstaller = new ServiceInstaller();
+
+            //SET THE PRIVILEGES
+            processInstaller.Account = ServiceAccount.LocalSystem;
+
+            //set up the service
+            serviceInstaller.StartType = ServiceStartMode.Automatic;
+            // Must match the ServiceName set in GatewayService, and every hard-coded name in this
+            // installer.
+            serviceInstaller.ServiceName = "OBGatewayService";
+            serviceInstaller.Description = "Gateway Service";
+
+            Installers.Add(serviceInstaller);
+            Installers.Add(processInstaller);
+        }
+
+        /// <summary>
+        /// Any earlier copy of the service is removed first so that registering the same name again
+        /// does not fail. The desktop client is then closed.
+        /// </summary>
+        private void GatewayInstaller_BeforeInstall(object sender, InstallEventArgs e)
+        {
+            UninstallService();
+
+            KillPrincipalProcess();
+        }
+
+        private void UninstallService()
+        {
+            // Runs only when this check returns a non-null result for the service name.
+            if (GatewayCommon.GatewayUtility.IsServiceInstalled("OBGatewayService") != null)
+            {
+                var toUninstall = new ServiceInstaller();
+                toUninstall.Context = new InstallContext();
+                toUninstall.Context = Context;
+
+                toUninstall.ServiceName = "OBGatewayService";
+
+                toUninstall.Uninstall(null);
+            }
+        }
+
+        private void KillPrincipalProcess()
+        {
+            // Only the first process named GatewayUI is killed. If none is running, nothing
+            // happens.
+            Process.GetProcessesByName("GatewayUI").FirstOrDefault()?.Kill();
+        }
+
+        protected override void OnAfterUninstall(IDictionary savedState)
+        {
+            base.OnAfterUninstall(savedState);
+
+            KillPrincipalProcess();
+        }
+
+        /// <summary>
+        /// This runs inside the installer process, not the service, so log4net is set up here from
+        /// the service's config file.
+        /// </summary>
+        protected override void OnAfterInstall(IDictionary savedState)
+        {
+            try
+            {
+                base.OnAfterInstall(savedState);
+                GatewayCommon.GatewayUtility.InitLog4net(GatewayCommon.GatewayConst.BinFolder + "\\GatewayService.exe.config");
+                LogManager.Info(string.Format("Start on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType());
+
+                if(System.IO.File.Exists(GatewayCommon.GatewayConst.ConfigFile))
+                {
+                    GatewayConfig gatewayConfig = ObjectXMLSerializer<GatewayConfig>.Load(GatewayCommon.GatewayConst.ConfigFile);
+
+                    // The service account under CaptureConfig takes precedence over the top-level
+                    // ServiceAccount. If neither exists, the account stays LocalSystem.
+                    RemoteFolderParams remoteFolder = gatewayConfig?.CaptureConfig != null ? gatewayConfig.CaptureConfig.ServiceAccount : gatewayConfig?.ServiceAccount;
+
+                    if (remoteFolder != null)
+                    {
+                        // The stored password goes through DecrypytPassword before it is passed
+                        // on.
+                        GatewayCommon.GatewayUtility.ChangeServiceAccount(remoteFolder.Domain, remoteFolder.Login, GatewayCommon.GatewayUtility.DecrypytPassword(remoteFolder.Password), "OBGatewayService");
+                    }
+                    else
+                    {
+                        LogManager.Info(string.Format("No service account was configured - ServiceName : {0}", "OBGatewayService"), GetType());
+                    }
+
+                }
+                else
+                {
+                    LogManager.Info(string.Format("ConfigFile not exists - ConfigFile : {0}", GatewayCommon.GatewayConst.ConfigFile), GetType());
+                }
+
+                LogManager.Info(string.Format("End on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType());
+            }
+            catch (Exception ex)
+            {
+                // Errors are logged and not rethrown, so a bad account setting does not roll back
+                // the install.
+                LogManager.Error(string.Format("An error occured on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType(), ex);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+        }
+    }
+}
