@@ -9,7 +9,7 @@ using GatewayCommon.Configuration;
 using GatewayCommon.Helper;
 using GatewayCommon.Models;
 using GatewayCommon.Models.Capture;
-using GatewayCommon.Models.Capture.Buyer;
+using static GatewayCommon.Models.Capture.Buyer;
 using GatewayCommon.Resources;
 using GatewayCommon.Utility;
 

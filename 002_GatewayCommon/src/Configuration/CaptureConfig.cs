@@ -119,7 +119,7 @@ namespace GatewayCommon.Configuration
         public ServerConfigLight()
         { }
 
-        public ServerConfigLight(string id, string configName, string address, string login, string password)
+        public ServerConfigLight(string id, string configName, string address, string login = null, string password = null)
         {
             this.Id = id;
             this.ConfigName = configName;

@@ -1,3 +1,4 @@
+using GatewayCommon.Helper;
 using GatewayCommon.Models.Gateway;
 using GatewayCommon.Resources;
 using OpenBeeApi.Common;
@@ -30,7 +31,7 @@ namespace GatewayCommon.Data
         {
             try
             {
-                LogFileManager.Debug($"Begin CreateDataBase", typeof(DbAccess));
+                LogManager.Debug($"Begin CreateDataBase", typeof(DbAccess));
 
                 using (SQLiteConnection myConnection = new SQLiteConnection(connectionString + "New=True;Compress=True;"))
                 {
@@ -47,12 +48,12 @@ namespace GatewayCommon.Data
                         cmd.ExecuteNonQuery();
                     }
                     myConnection.Close();
-                    LogFileManager.Info(string.Format($"DataBase created successfully."), typeof(DbAccess));
+                    LogManager.Info(string.Format($"DataBase created successfully."), typeof(DbAccess));
                 }
             }
             catch(Exception ex)
             {
-                LogFileManager.Error($"Database creation error: " , typeof(DbAccess), ex);
+                LogManager.Error($"Database creation error: " , typeof(DbAccess), ex);
             }
         }
 
@@ -64,7 +65,7 @@ namespace GatewayCommon.Data
         {
             try
             {
-                LogFileManager.Debug($"Begin Historic Item Insertion", typeof(DbAccess));
+                LogManager.Debug($"Begin Historic Item Insertion", typeof(DbAccess));
 
                 //Query to insert new historic item.
                 const string HISTORIC_INSERT_ITEM = "INSERT INTO Historic (ConfigurationId, Status, DocumentPath, Date, Error, Checksum) VALUES (@config, @status, @docPath, @date, @error, @checksum);";
@@ -86,7 +87,7 @@ namespace GatewayCommon.Data
                         cmd.Parameters.AddWithValue("@checksum", checksum);
                         cmd.ExecuteNonQuery();
 
-                        LogFileManager.Info($"Inserted document : {docPath} - status = {status}", typeof(DbAccess));
+                        LogManager.Info($"Inserted document : {docPath} - status = {status}", typeof(DbAccess));
                     }
 
                     // Get the last inserted historic id from the Historic table
@@ -94,7 +95,7 @@ namespace GatewayCommon.Data
                     {
                         lastInsertedId = (long)cmd2.ExecuteScalar();
                     }
-                    LogFileManager.Debug($"last inserted line nb: {lastInsertedId}", typeof(DbAccess));
+                    LogManager.Debug($"last inserted line nb: {lastInsertedId}", typeof(DbAccess));
 
                     // A null list is replaced so the loop below can run without a null check.
                     if (buyersNames == null)
@@ -119,7 +120,7 @@ namespace GatewayCommon.Data
                             buyerCmd.Parameters.AddWithValue("@buyerName", buyerName);
                             buyerCmd.Parameters.AddWithValue("@historicId", lastInsertedId);
                             buyerCmd.ExecuteNonQuery();
-                            LogFileManager.Info($"DocumentBuyers inserted successfully for historicId {lastInsertedId}", typeof(DbAccess));
+                            LogManager.Info($"DocumentBuyers inserted successfully for historicId {lastInsertedId}", typeof(DbAccess));
                         }
                     }
                     myConnection.Close();
@@ -127,7 +128,7 @@ namespace GatewayCommon.Data
             }
             catch (Exception ex)
             {
-                LogFileManager.Error($"Error when inserting item in historic table - DocumentPath: {docPath} ", typeof(DbAccess), ex);
+                LogManager.Error($"Error when inserting item in historic table - DocumentPath: {docPath} ", typeof(DbAccess), ex);
             }
         }
 
@@ -142,7 +143,7 @@ namespace GatewayCommon.Data
             List<Historic> Queue = new List<Historic>();
             try
             {
-                LogFileManager.Debug($"Begin GetHistoryItems.", typeof(DbAccess));
+                LogManager.Debug($"Begin GetHistoryItems.", typeof(DbAccess));
                 StringBuilder sqlQuery = new StringBuilder("SELECT H.*,group_concat(DB.BuyerName, ', ') AS BuyerNames " +
                                                            " , datetime(H.Date) AS DateConverted FROM Historic H " +
                                                                "INNER JOIN DocumentBuyer DB ON H.HistoricId = DB.HistoricId");
@@ -199,7 +200,7 @@ namespace GatewayCommon.Data
                                 }
                             }
 
-                            LogFileManager.Debug($"Total Nb Items: {Queue.Count}", typeof(DbAccess));
+                            LogManager.Debug($"Total Nb Items: {Queue.Count}", typeof(DbAccess));
                             connection.Close();
                         }
                     }
@@ -207,7 +208,7 @@ namespace GatewayCommon.Data
 
                 catch (Exception ex)
                 {
-                    LogFileManager.Error("Database connection error: ", typeof(DbAccess), ex);
+                    LogManager.Error("Database connection error: ", typeof(DbAccess), ex);
                     throw;
                 }
 
@@ -215,7 +216,7 @@ namespace GatewayCommon.Data
 
             catch (Exception ex)
             {
-                LogFileManager.Error($"An error occurred while retrieving data from the database: ", typeof(DbAccess), ex);
+                LogManager.Error($"An error occurred while retrieving data from the database: ", typeof(DbAccess), ex);
                 throw;
             }
 
@@ -231,7 +232,7 @@ namespace GatewayCommon.Data
         {
             try
             {
-                LogFileManager.Debug($"Begin Updating historic items datas.", typeof(DbAccess));
+                LogManager.Debug($"Begin Updating historic items datas.", typeof(DbAccess));
 
                 //Query to update  historic item 
                 const string HISTORIC_UPDATE_ITEM = "UPDATE Historic " +
@@ -252,13 +253,13 @@ namespace GatewayCommon.Data
                         cmd.Parameters.AddWithValue("@destinationPath", destinationPath);
                         cmd.ExecuteNonQuery();
 
-                        LogFileManager.Info($"Update request for document: {destinationPath} with status: {status}", typeof(DbAccess));
+                        LogManager.Info($"Update request for document: {destinationPath} with status: {status}", typeof(DbAccess));
                     }
                 }
             }
             catch (Exception ex)
             {
-                LogFileManager.Error($"Error when updating historic item - DocumentPath: {destinationPath}", typeof(DbAccess), ex);
+                LogManager.Error($"Error when updating historic item - DocumentPath: {destinationPath}", typeof(DbAccess), ex);
             }
         }
 
@@ -335,7 +336,7 @@ namespace GatewayCommon.Data
             
             try
             {
-                LogFileManager.Debug("Begin GetHistoricItemsWithChecksum()", typeof(DbAccess));
+                LogManager.Debug("Begin GetHistoricItemsWithChecksum()", typeof(DbAccess));
                 using (SQLiteConnection myConnection = new SQLiteConnection(connectionString))
                 {
                     myConnection.Open();
@@ -380,7 +381,7 @@ namespace GatewayCommon.Data
             }
             catch (Exception ex)
             {
-                LogFileManager.Error($"Error when Getting Historic Items With checksum: {checksum}", typeof(DbAccess), ex);
+                LogManager.Error($"Error when Getting Historic Items With checksum: {checksum}", typeof(DbAccess), ex);
                 throw;
             }
             return Queue;
@@ -397,7 +398,7 @@ namespace GatewayCommon.Data
             int nbOfPages = 0;
             try
             {
-                LogFileManager.Debug("Begin GetNumberOfPages()", typeof(DbAccess));
+                LogManager.Debug("Begin GetNumberOfPages()", typeof(DbAccess));
 
                 // The count has no GROUP BY, so the buyer-name condition goes straight into WHERE
                 // (isTrue = true); this keeps the page count in line with the HAVING used by
@@ -427,8 +428,8 @@ namespace GatewayCommon.Data
                             // the SELECT exactly.
                             nbItems = Int32.Parse(reader["count(distinct h.historicid)"].ToString());
 
-                            LogFileManager.Debug($"Executed request: {request}", typeof(DbAccess));
-                            LogFileManager.Debug($"Total Nb Items: {nbItems}", typeof(DbAccess));
+                            LogManager.Debug($"Executed request: {request}", typeof(DbAccess));
+                            LogManager.Debug($"Total Nb Items: {nbItems}", typeof(DbAccess));
                         }
                     }
 
@@ -441,11 +442,11 @@ namespace GatewayCommon.Data
                     nbOfPages++;
                 }
 
-                LogFileManager.Debug($"Total NB pages = {nbOfPages}", typeof(DbAccess));
+                LogManager.Debug($"Total NB pages = {nbOfPages}", typeof(DbAccess));
             }
             catch (Exception ex)
             {
-                LogFileManager.Error("Error when getting NB Pages: ", typeof(DbAccess), ex);
+                LogManager.Error("Error when getting NB Pages: ", typeof(DbAccess), ex);
                 // throw ex resets the stack trace to this line.
                 throw ex;
             }
@@ -456,7 +457,7 @@ namespace GatewayCommon.Data
         {
             try
             {
-                LogFileManager.Debug($"Begin Delete historic item with historicId = {historicId}", typeof(DbAccess));
+                LogManager.Debug($"Begin Delete historic item with historicId = {historicId}", typeof(DbAccess));
                 using (myConnection = new SQLiteConnection(connectionString))
                 {
                     myConnection.Open();
@@ -477,12 +478,12 @@ namespace GatewayCommon.Data
                         transaction.Commit();
                     }
                     myConnection.Close();
-                    LogFileManager.Info($"Successfully deleted historic item with Id = {historicId} to be resend to capture.", typeof(DbAccess));
+                    LogManager.Info($"Successfully deleted historic item with Id = {historicId} to be resend to capture.", typeof(DbAccess));
                 }
             }
             catch (Exception ex)
             {
-                LogFileManager.Error($"Error when deleting historic item with Id = {historicId}: {ex.Message}", typeof(DbAccess), ex);
+                LogManager.Error($"Error when deleting historic item with Id = {historicId}: {ex.Message}", typeof(DbAccess), ex);
             }
         }
     }

@@ -116,7 +116,7 @@ namespace GatewayCommon.Helper
         /// keepAlive always comes back false. A null config gives a null proxy, meaning no proxy.
         /// Type None also returns null, but skips the closing debug log. An unknown type throws.
         /// </summary>
-        public static WebProxy CreatProxy(ProxyConfig proxyConfig, ref bool keepAlive)
+        public static WebProxy CreatProxy(ProxyConfig proxyConfig, out bool keepAlive)
         {
             LogManager.Debug("Start create proxy ", typeof(DMSHelper), null);
             WebProxy proxy = null;
@@ -126,13 +126,13 @@ namespace GatewayCommon.Helper
                 LogManager.Debug("Proxy Authentification Type : " + ((GatewayEnum.ProxyType)proxyConfig.Type).ToString(), typeof(DMSHelper), null);
                 if (proxyConfig.Type == (int)GatewayEnum.ProxyType.None)
                     return proxy;
-                if (proxyConfig.Type == (int)GatewayEnum.ProxyType.System)
+                if (proxyConfig.Type == (int)GatewayEnum.ProxyType.AutomaticProxy)
                 {
                     proxy = System.Net.WebProxy.GetDefaultProxy();
                     // The system proxy authenticates as the account the service runs under.
                     proxy.Credentials = CredentialCache.DefaultNetworkCredentials;
                 }
-                else if (proxyConfig.Type == (int)GatewayEnum.ProxyType.Manual)
+                else if (proxyConfig.Type == (int)GatewayEnum.ProxyType.ManualProxy)
                 {
                     // Port.Value throws InvalidOperationException when a manual proxy has no port.
                     proxy = new System.Net.WebProxy(proxyConfig.Address, proxyConfig.Port.Value);
@@ -159,7 +159,7 @@ namespace GatewayCommon.Helper
         {
             LogManager.Debug("Create ObWsRequest ", typeof(DMSHelper), null);
             bool keepAlive = false;
-            System.Net.WebProxy proxy = CreatProxy(proxyConfig, ref keepAlive);
+            System.Net.WebProxy proxy = CreatProxy(proxyConfig, out keepAlive);
 
             GPSInfos gpsInfos = null;
             try
@@ -183,7 +183,7 @@ namespace GatewayCommon.Helper
         {
             LogManager.Debug("Create ObWsRequest ", typeof(DMSHelper), null);
             bool keepAlive = false;
-            System.Net.WebProxy proxy = CreatProxy(proxyConfig, ref keepAlive);
+            System.Net.WebProxy proxy = CreatProxy(proxyConfig, out keepAlive);
 
             GPSInfos gpsInfos = null;
             try

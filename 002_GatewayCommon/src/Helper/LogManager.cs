@@ -21,7 +21,7 @@ namespace GatewayCommon.Helper
             ILog log = log4net.LogManager.GetLogger(typeof(LogManager));
             return log.IsDebugEnabled;
         }
-        public static void Debug(string logMessage, Type type, Exception ex)
+        public static void Debug(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             // Frame 1 is the method that called this one. Routing calls through another helper
@@ -31,7 +31,7 @@ namespace GatewayCommon.Helper
             log.Debug(logMessage + "\t[" + className + "]", ex);
         }
 
-        public static void Info(string logMessage, Type type, Exception ex)
+        public static void Info(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
@@ -39,7 +39,7 @@ namespace GatewayCommon.Helper
             log.Info(logMessage + "\t[" + className + "]", ex);
         }
 
-        public static void Error(string logMessage, Type type, Exception ex)
+        public static void Error(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
@@ -47,7 +47,7 @@ namespace GatewayCommon.Helper
             log.Error(logMessage + "\t[" + className + "]", ex);
         }
 
-        public static void Fatal(string logMessage, Type type, Exception ex)
+        public static void Fatal(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
@@ -55,7 +55,7 @@ namespace GatewayCommon.Helper
             log.Fatal(logMessage + "\t[" + className + "]", ex);
         }
 
-        public static void Warn(string logMessage, Type type, Exception ex)
+        public static void Warn(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();

@@ -74,7 +74,8 @@ namespace GatewayCommon.Utility
         public enum ServerType
         {
             Portal = 1,
-            Capture = 2
+            Capture = 2,
+            SERVICE = 3
         }
 
         public enum JournalType
@@ -130,7 +131,8 @@ namespace GatewayCommon.Utility
         {
             Stop,
             Start,
-            ReloadConfig
+            ReloadConfig,
+            DeleteConfiguration
         }
 
         /// <summary>

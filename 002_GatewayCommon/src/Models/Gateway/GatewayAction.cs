@@ -1,4 +1,4 @@
-using GatewayCommon.Utility.GatewayEnum;
+using static GatewayCommon.Utility.GatewayEnum;
 using Newtonsoft.Json;
 using System;
 using System.IO;

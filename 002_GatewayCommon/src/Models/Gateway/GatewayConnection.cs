@@ -1,5 +1,5 @@
 using GatewayCommon.Details;
-using GatewayCommon.Utility.GatewayEnum;
+using static GatewayCommon.Utility.GatewayEnum;
 using System.Threading;
 using System.Timers;
 

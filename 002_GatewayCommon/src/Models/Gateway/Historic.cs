@@ -43,12 +43,13 @@ namespace GatewayCommon.Models.Gateway
             set
             {
                 // Notifies only when the value really changes. CheckboxVisibility depends on
-                // Status and is raised with it.
+                // Status and is raised with it, by name: the WPF type of that property is then
+                // loaded only by a reader of it, not by the service (Mono has no WPF).
                 if (status != value)
                 {
                     status = value;
                     RaisePropertyChanged(() => Status);
-                    RaisePropertyChanged(() => CheckboxVisibility);
+                    RaisePropertyChanged(nameof(CheckboxVisibility));
                 }
             }
         }
