@@ -80,8 +80,8 @@ namespace Objets100cLib
     }
 
     /// <summary>
-    /// TypeIdentifier makes this a type-equivalent local copy of the library interface, so the Guid
-    /// must match the registered interface exactly or casts from the COM object fail.
+    /// This is a local copy of the library interface, so the Guid must match the registered
+    /// interface exactly or casts from the COM object fail.
     /// </summary>
     [ComImport]
     [Guid("99035D0A-F5E5-466E-A919-8174DE96725B")]

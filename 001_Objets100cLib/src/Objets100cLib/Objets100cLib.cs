@@ -8,9 +8,8 @@ using System.Security;
 namespace Objets100cLib
 {
 	/// <summary>
-	/// TypeIdentifier marks this as an embedded interop type, matched to the library's type by its
-	/// Guid rather than by assembly, so the Guid and the member signatures must stay exactly as
-	/// declared.
+	/// The library's type is matched to this declaration by its Guid rather than by assembly, so
+	/// the Guid and the member signatures must stay exactly as declared.
 	/// </summary>
 	[Guid("2817DCCC-42F2-4206-835D-F46D0AD2AA0F")]
 	[DefaultMember("Item")]

@@ -5,8 +5,8 @@ using System.Runtime.CompilerServices;
 namespace Objets100cLib
 {
     /// <summary>
-    /// The Guid and TypeIdentifier together let the runtime treat this interface as equivalent to
-    /// the one in the Objets100cLib type library. Changing the Guid breaks casts on objects handed
+    /// The Guid lets the runtime match this interface to the one in the Objets100cLib type
+    /// library. Changing the Guid breaks casts on objects handed
     /// back by the library.
     /// </summary>
     [ComImport, TypeIdentifier, Guid("B7CB9E3C-FD42-4F46-9893-9E27B34C8B17")]

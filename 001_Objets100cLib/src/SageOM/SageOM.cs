@@ -82,9 +82,9 @@ namespace SageOM
                 baseCompta.CompanyServer = requestBody.SageConfiguration.ServerName;
                 baseCompta.CompanyDatabaseName = requestBody.SageConfiguration.DatabaseName;
 
-                if (!string.IsNullOrEmpty(requestBody.SageConfiguration.SpcCompanyName))
+                if (!string.IsNullOrEmpty(requestBody.SageConfiguration.JalratoCompanyName))
                 {
-                    baseCompta.CompanyName = requestBody.SageConfiguration.SpcCompanyName;
+                    baseCompta.CompanyName = requestBody.SageConfiguration.JalratoCompanyName;
                 }
 
                 baseCompta.Loggable.UserName = requestBody.SageConfiguration.Login;
@@ -94,35 +94,35 @@ namespace SageOM
                 // Import types not listed here leave Result unset and report no error.
                 switch (requestBody.ImportType)
                 {
-                    case ImportType.ClientAccounts:
+                    case ImportType.ClientAccount:
                         retour.Result = ImportClientAccounts(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.SimpleAccounts:
+                    case ImportType.ChargeAccount:
                         retour.Result = ImportSimpleAccounts(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.SupplierAccounts:
+                    case ImportType.SupplierAccount:
                         retour.Result = ImportSupplierAccounts(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.VatAccounts:
+                    case ImportType.VATAccount:
                         retour.Result = ImportVATAccounts(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.Journals:
+                    case ImportType.Journal:
                         retour.Result = ImportJournals(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.AnalyticBreakdownModel:
+                    case ImportType.AnalyticalPlan:
                         retour.Result = ImportAnalyticBreakdownModels(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.AnalyticVentilateGrids:
+                    case ImportType.AnalyticVentilateGrid:
                         retour.Result = ImportAVentilateGrids(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
-                    case ImportType.FinancialPeriods:
+                    case ImportType.FinancialPeriod:
                         retour.Result = ImportFinancialPeriods(baseCompta, requestId, logServerPart).Cast<object>().ToList();
                         break;
 
@@ -217,7 +217,7 @@ namespace SageOM
                     var cgNum = vat.CompteG.CG_Num;
                     var cgIntitule = vat.CompteG.CG_Intitule;
                     var taTaux = vat.TA_Taux;
-                    var vatAccount = new VATAccount(cgNum, cgIntitule, taTaux);
+                    var vatAccount = new VATAccount(cgNum, cgIntitule, taTaux, vat.CompteG.CG_Analytique);
                     vatAccounts.Add(vatAccount);
                 }
             }
@@ -245,7 +245,7 @@ namespace SageOM
                     {
                         var joNum = journal.JO_Num;
                         var joIntitule = journal.JO_Intitule;
-                        var joType = journal.JO_Type;
+                        var joType = journal.JO_Type == JournalType.JournalTypeAchat ? GatewayEnum.JournalType.PURCHASE : GatewayEnum.JournalType.SALES;
                         var journalAccount = new Journal(joNum, joIntitule, joType);
                         journals.Add(journalAccount);
                     }
@@ -277,20 +277,20 @@ namespace SageOM
                         switch (line.EG_TRepart)
                         {
                             case RepartitionType.RepartitionTypeEquilib:
-                                aTypeValue = AnalyticalTypeValue.Equilibrium;
+                                aTypeValue = AnalyticalTypeValue.REST;
                                 break;
 
                             case RepartitionType.RepartitionTypeMontant:
-                                aTypeValue = AnalyticalTypeValue.Amount;
+                                aTypeValue = AnalyticalTypeValue.UNIT;
                                 break;
 
                             case RepartitionType.RepartitionTypePourcent:
-                                aTypeValue = AnalyticalTypeValue.Pourcentage;
+                                aTypeValue = AnalyticalTypeValue.PERCENT;
                                 break;
 
                             // Unknown distribution types are reported as percentage.
                             default:
-                                aTypeValue = AnalyticalTypeValue.Pourcentage;
+                                aTypeValue = AnalyticalTypeValue.PERCENT;
                                 break;
                         }
 
@@ -414,9 +414,9 @@ namespace SageOM
                 baseCompta.CompanyServer = exportRequestBody.SageConfiguration.ServerName;
                 baseCompta.CompanyDatabaseName = exportRequestBody.SageConfiguration.DatabaseName;
 
-                if (!string.IsNullOrEmpty(exportRequestBody.SageConfiguration.SpcCompanyName))
+                if (!string.IsNullOrEmpty(exportRequestBody.SageConfiguration.JalratoCompanyName))
                 {
-                    baseCompta.CompanyName = exportRequestBody.SageConfiguration.SpcCompanyName;
+                    baseCompta.CompanyName = exportRequestBody.SageConfiguration.JalratoCompanyName;
                 }
 
                 baseCompta.Loggable.UserName = exportRequestBody.SageConfiguration.Login;
@@ -447,8 +447,8 @@ namespace SageOM
                 string exportResultMessage;
                 var totalExportSize = sageExportResponseBody.Result.Count();
 
-                var totalFailedExport = sageExportResponseBody.Result.Where(e => e.ExportStatus == GatewayEnum.ExportStatus.Rejected.ToString()).Count();
-                var totalExported = sageExportResponseBody.Result.Where(e => e.ExportStatus == GatewayEnum.ExportStatus.Accepted.ToString()).Count();
+                var totalFailedExport = sageExportResponseBody.Result.Where(e => e.ExportStatus == GatewayEnum.ExportStatus.ExportFailed.ToString()).Count();
+                var totalExported = sageExportResponseBody.Result.Where(e => e.ExportStatus == GatewayEnum.ExportStatus.Exported.ToString()).Count();
 
                 // A single rejected entry is enough to make the summary red. The message then also
                 // lists the failed count.
@@ -492,19 +492,19 @@ namespace SageOM
 
         private static void ExportAccountEntry(AccountEntry pAccountEntry, BSCPTAApplication100c baseCompta, SageExportResponseBody sageExportResponseBody, string requestId)
         {
-            // A failing entry is recorded as Rejected with its message, and the remaining entries
+            // A failing entry is recorded as ExportFailed with its message, and the remaining entries
             // are still exported.
             try
             {
                 LogManager.Debug(string.Format("[{0}] - Export Document {1}", requestId, pAccountEntry.Id), typeof(SageOM));
                 ExportAccountEntryApply(pAccountEntry, baseCompta, requestId);
-                sageExportResponseBody.Result.Add(new SageExportResult(pAccountEntry.Id, GatewayEnum.ExportStatus.Accepted.ToString(), null));
+                sageExportResponseBody.Result.Add(new SageExportResult(pAccountEntry.Id, GatewayEnum.ExportStatus.Exported.ToString(), null));
                 LogManager.Debug(string.Format("[{0}] - End export Document {1}", requestId, pAccountEntry.Id), typeof(SageOM));
             }
             catch (Exception e)
             {
                 LogManager.Error(string.Format("[{0}] - Failed to export Account entry: ", requestId) + pAccountEntry.Id + " message: " + e.Message + " Trace: " + e.StackTrace, typeof(SageOM), e);
-                sageExportResponseBody.Result.Add(new SageExportResult(pAccountEntry.Id, GatewayEnum.ExportStatus.Rejected.ToString(), e.Message));
+                sageExportResponseBody.Result.Add(new SageExportResult(pAccountEntry.Id, GatewayEnum.ExportStatus.ExportFailed.ToString(), e.Message));
             }
         }
 
@@ -923,7 +923,7 @@ namespace SageOM
         /// </summary>
         private static IBIObjectID CreateAccount(LineAccountEntry lineAccountEntry, IBSCPTAApplication3 baseCompta, string requestId)
         {
-            if (lineAccountEntry.AccountType == AccountType.GeneralAccount)
+            if (lineAccountEntry.AccountType == AccountType.SimpleAccount)
             {
                 return CreateSimpleAccount(lineAccountEntry, baseCompta, requestId);
             }
@@ -933,7 +933,7 @@ namespace SageOM
                 return CreateSupplierAccount(lineAccountEntry, baseCompta, requestId);
             }
 
-            if (lineAccountEntry.AccountType == AccountType.CustomerAccount)
+            if (lineAccountEntry.AccountType == AccountType.ClientAccount)
             {
                 return CreateClientAccount(lineAccountEntry, baseCompta, requestId);
             }
@@ -1077,7 +1077,7 @@ namespace SageOM
 
         private static void ExportAccountEntryLine(IPMEncoder encoder, IBOEcriture3 ecriture, AccountEntry pEntry, LineAccountEntry pLine, IBPDevise2 companyDevise, bool isLastLine, IBSCPTAApplication3 baseCompta, Tuple<IBOCompteG3, IBOTiers3> tiersContrepartie, string requestId)
         {
-            if (pLine.Meaning == Meaning.Credit)
+            if (pLine.Meaning == Meaning.CREDIT)
             {
                 ecriture.EC_Sens = EcritureSensType.EcritureSensTypeCredit;
             }
