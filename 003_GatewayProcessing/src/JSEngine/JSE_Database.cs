@@ -34,7 +34,7 @@ namespace GatewayProcessing.JSEngine
         /// <returns>Array.</returns>
         public Array executeRequest(string request)
         {
-            if (_ConnectionType == GatewayEnum.DBConnectionType.OLEDB)
+            if (_ConnectionType == GatewayEnum.DBConnectionType.Oledb)
             {
                 return ExecuteOledbRequest(_connectionString, request);
             }

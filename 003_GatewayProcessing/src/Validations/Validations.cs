@@ -62,7 +62,7 @@ namespace GatewayProcessing.Validations
                 {
                     request = new Request { Id = id };
                 }
-                request.Type = GatewayEnum.RequestType.UNDEFINED_REQUEST;
+                request.Type = GatewayEnum.RequestType.UNDEFINED;
                 request.Exception = ex;
                 invalidRequest = true;
                 return request;
@@ -71,7 +71,7 @@ namespace GatewayProcessing.Validations
 
             switch (request.Type)
             {
-                case GatewayEnum.RequestType.SQL_REQUEST:
+                case GatewayEnum.RequestType.SQL:
                     #region Sql Request
                     try
                     {
@@ -129,7 +129,7 @@ namespace GatewayProcessing.Validations
                         invalidRequest = true;
                     }
                     break;
-                case GatewayEnum.RequestType.SAGE_IMPORT:
+                case GatewayEnum.RequestType.OMSageImport:
                     #region SageImport Request
                     try
                     {
@@ -152,7 +152,7 @@ namespace GatewayProcessing.Validations
                     }
                     #endregion
                     break;
-                case GatewayEnum.RequestType.SAGE_EXPORT:
+                case GatewayEnum.RequestType.OMSageExport:
                     #region SageExport Request
                     try
                     {
@@ -174,7 +174,7 @@ namespace GatewayProcessing.Validations
                     }
                     #endregion
                     break;
-                case GatewayEnum.RequestType.JS_SCRIPT_REQUEST:
+                case GatewayEnum.RequestType.JScript:
                     #region JScript Request
                     try
                     {
@@ -196,7 +196,7 @@ namespace GatewayProcessing.Validations
                     }
                     #endregion
                     break;
-                case GatewayEnum.RequestType.JS_SCRIPT_REQUEST_V2:
+                case GatewayEnum.RequestType.JScriptV2:
                     #region JScript Request
                     try
                     {
@@ -218,7 +218,7 @@ namespace GatewayProcessing.Validations
                     }
                     #endregion
                     break;
-                case GatewayEnum.RequestType.FILE_DOWNLOAD:
+                case GatewayEnum.RequestType.FileDownload:
                     #region File Download Request
                     try
                     {
@@ -244,7 +244,7 @@ namespace GatewayProcessing.Validations
                 default:
                     #region
                     request.Exception = new Exception(string.Format(GatewayCommon.Resources.Resource.Gatewway_Exception_RequestUndefinedType, request?.Type));
-                    request.Type = GatewayEnum.RequestType.UNDEFINED_REQUEST;
+                    request.Type = GatewayEnum.RequestType.UNDEFINED;
                     invalidRequest = true;
                     LogManager.Error("Invalid received request : Undefined type", typeof(Validations), request.Exception);
                     #endregion
