@@ -176,7 +176,7 @@ namespace GatewayUI
                         message.Message = message.Message.Remove(0, 19);
                     }
 
-                    serverDetails.Save(GatewayEnum.ServerType.CaptureServer, captureConfigId);
+                    serverDetails.Save(GatewayEnum.ServerType.Capture, captureConfigId);
                     LogManager.Info(string.Format("End save new Capture Details file Id : {0}", captureConfigId),
                         typeof(Installer));
                 }

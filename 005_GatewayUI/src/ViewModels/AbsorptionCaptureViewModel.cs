@@ -11,10 +11,7 @@ using GalaSoft.MvvmLight.Command;
 using GatewayCommon.Configuration;
 using GatewayCommon.Configuration.Capture;
 using GatewayCommon.Models.Capture;
-using GatewayCommon.Configuration.Scan;
 using System.Collections.ObjectModel;
-using GatewayCommon.Scan;
-using SyviRioApi;
 using GatewayCommon;
 using GatewayCommon.Helper;
 

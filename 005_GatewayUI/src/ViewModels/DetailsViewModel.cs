@@ -8,6 +8,7 @@ using GatewayCommon.Models.Gateway;
 using GatewayCommon.Resources;
 using GatewayCommon.Utility;
 using GatewayUI.Views;
+using Historic = GatewayUI.Views.Historic;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

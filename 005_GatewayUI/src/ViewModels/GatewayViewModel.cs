@@ -1441,15 +1441,15 @@ namespace GatewayUI.ViewModels
             };
             if (IsProxyConfigurationEnabled && ProxyConfiguration == Resource.GatewayUI_ProxyAutoDetect)
             {
-                proxyConfig.Type = (int)ProxyConfig.ProxyType.AutoDetect;
+                proxyConfig.Type = (int)GatewayEnum.ProxyType.AutomaticProxy;
             }
             else if (IsProxyConfigurationEnabled && ProxyConfiguration == Resource.GatewayUI_ProxyConfigureManually)
             {
-                proxyConfig.Type = (int)ProxyConfig.ProxyType.Manual;
+                proxyConfig.Type = (int)GatewayEnum.ProxyType.ManualProxy;
             }
             else
             {
-                proxyConfig.Type = (int)ProxyConfig.ProxyType.NoProxy;
+                proxyConfig.Type = (int)GatewayEnum.ProxyType.None;
             }
             return proxyConfig;
         }
@@ -1562,17 +1562,17 @@ namespace GatewayUI.ViewModels
 
                         IsProxyAuthenticationEnabled = GatewayConfig.GatewayConfigInstance.ProxyConfig.Authentification;
                         // Any stored type other than NoProxy switches the proxy section on.
-                        IsProxyConfigurationEnabled = GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)ProxyConfig.ProxyType.NoProxy ? false : true;
+                        IsProxyConfigurationEnabled = GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)GatewayEnum.ProxyType.None ? false : true;
 
                         PasswordProxy = GatewayConfig.GatewayConfigInstance.ProxyConfig.Password;
 
                         // A stored type that is neither AutoDetect nor Manual leaves
                         // ProxyConfiguration unset.
-                        if (GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)ProxyConfig.ProxyType.AutoDetect)
+                        if (GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)GatewayEnum.ProxyType.AutomaticProxy)
                         {
                             ProxyConfiguration = Resource.GatewayUI_ProxyAutoDetect;
                         }
-                        else if (GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)ProxyConfig.ProxyType.Manual)
+                        else if (GatewayConfig.GatewayConfigInstance.ProxyConfig.Type == (int)GatewayEnum.ProxyType.ManualProxy)
                         {
                             ProxyConfiguration = Resource.GatewayUI_ProxyConfigureManually;
                         }

@@ -317,7 +317,7 @@ namespace GatewayUI.ViewModels
             }
             catch (Exception ex)
             {
-                LogFileManager.Error("An error occurred when loading data related to filters: ", typeof(DbAccess), ex);
+                LogManager.Error("An error occurred when loading data related to filters: ", typeof(DbAccess), ex);
             }
         }
 
@@ -338,7 +338,7 @@ namespace GatewayUI.ViewModels
             }
             catch (Exception ex)
             {
-                LogFileManager.Error("An error occurred when canceling filters: ", typeof(DbAccess), ex);
+                LogManager.Error("An error occurred when canceling filters: ", typeof(DbAccess), ex);
             }
         }
 
@@ -1056,7 +1056,7 @@ namespace GatewayUI.ViewModels
             }
             catch (Exception ex)
             {
-                LogFileManager.Error("An error occurred while getting Filter Object", GetType(), ex);
+                LogManager.Error("An error occurred while getting Filter Object", GetType(), ex);
                 // A build error returns null, the same result as when no filter is set.
                 filter = null;
             }

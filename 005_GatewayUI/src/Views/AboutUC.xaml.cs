@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Controls;
 using System.Windows.Navigation;
+using GatewayCommon;
 using GatewayCommon.Configuration;
 using GatewayCommon.Resources;
 
@@ -27,7 +28,7 @@ namespace GatewayUI.Views
             // The link text is filled only for this exact product name. Otherwise the hyperlink
             // has empty text and nothing to click.
             SyviriolinkText.Text = GatewayConfig.GatewayConfigInstance.ProductName == "SyviRio™ Gateway"
-                ? GatewayConst.SyvirioLinkLabel
+                ? GatewayConst.OpenbeeLinkLabel
                 : string.Empty;
         }
 
@@ -45,7 +46,7 @@ namespace GatewayUI.Views
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo(GatewayConst.SyvirioLink));
+            Process.Start(new ProcessStartInfo(GatewayConst.OpenbeeLink));
             // Marks the event handled so the hyperlink does no navigation of its own after the
             // process starts.
             e.Handled = true;

@@ -1,6 +1,8 @@
 using GatewayCommon;
 using GatewayCommon.Configuration;
 using GatewayUI.ViewModels;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -17,6 +19,33 @@ namespace GatewayUI.Views.Windows
             // Each window gets its own view model built from the selected server, so it edits only
             // that server's settings.
             DataContext = new AbsorptionCaptureViewModel(SelectedCaptureConfig);
+            // The rows list is static and replaced by each new view model, so it is read after it.
+            FolderList.ItemsSource = AbsorptionCaptureViewModel.FolderConfigurations;
+        }
+
+        /// <summary>
+        /// Shows the row's saved buyers as selected.
+        /// </summary>
+        private void Buyers_Loaded(object sender, RoutedEventArgs e)
+        {
+            var list = (ListBox)sender;
+            foreach (var buyer in ((AbsorptionCaptureViewModel.FolderConfiguration)list.DataContext).SelectedBuyers.ToList())
+            {
+                if (!list.SelectedItems.Contains(buyer))
+                {
+                    list.SelectedItems.Add(buyer);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The row keeps its selection as a name to id dictionary.
+        /// </summary>
+        private void Buyers_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var list = (ListBox)sender;
+            ((AbsorptionCaptureViewModel.FolderConfiguration)list.DataContext).SelectedBuyers =
+                list.SelectedItems.Cast<KeyValuePair<string, object>>().ToDictionary(b => b.Key, b => b.Value);
         }
         private void MinimizeButton_Click(object sender, RoutedEventArgs e)
         {
