@@ -28,7 +28,7 @@ namespace GatewayProcessing
     /// Runs one websocket link per enabled Portal and Capture configuration, each on its own
     /// thread, answers the requests they carry and handles the actions asked through files.
     /// </summary>
-    public static class GatewayProcess
+    public static partial class GatewayProcess
     {
         private const int KeepAliveInterval = 30000;
 
@@ -40,6 +40,7 @@ namespace GatewayProcessing
             public ServerType Type;
             public GatewayConnection Connection;
             public WebsocketClient Client;
+            public readonly HashSet<string> InaccessibleFolders = new HashSet<string>();
         }
 
         private static readonly ConcurrentDictionary<string, Link> links = new ConcurrentDictionary<string, Link>();
@@ -274,7 +275,11 @@ namespace GatewayProcessing
             connection.ExecuteProcessFolders = false;
             try
             {
-                // The documents of CaptureConfig.Folders are sent to Capture here.
+                SendFolderDocuments(link);
+            }
+            catch (Exception ex)
+            {
+                LogManager.Error(connection.ServerLogPart + "Error while processing the folders", typeof(GatewayProcess), ex);
             }
             finally
             {

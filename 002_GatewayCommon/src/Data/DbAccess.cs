@@ -166,9 +166,8 @@ namespace GatewayCommon.Data
                     sqlQuery.Append($" HAVING SUM(DB.BuyerName LIKE '%{EscapeSqlValue(filter.CaptureBuyerName)}%') > 0");
                 }
 
-                // Sorts on datetime(H.Date), which is NULL for date text SQLite cannot parse, such
-                // as the DateTime.Now.ToString() written by UpdateHistoricItem under many
-                // cultures.
+                // Sorts on datetime(H.Date), which is NULL for date text SQLite cannot parse: rows
+                // are written with GatewayConst.DateFormat.
                 sqlQuery.Append(" ORDER BY DateConverted DESC");
                 sqlQuery.Append($" LIMIT {nbItemsForPage} OFFSET {offset}");
 
@@ -247,7 +246,7 @@ namespace GatewayCommon.Data
                         cmd.CommandText = HISTORIC_UPDATE_ITEM;
                         cmd.Parameters.AddWithValue("@checksum", checksum);
                         cmd.Parameters.AddWithValue("@error", Resource.HistoricUI_ReadOnlyError);
-                        cmd.Parameters.AddWithValue("@date", DateTime.Now.ToString());
+                        cmd.Parameters.AddWithValue("@date", DateTime.Now.ToString(GatewayConst.DateFormat));
                         cmd.Parameters.AddWithValue("@resultError", resultError);
                         cmd.Parameters.AddWithValue("@status", status);
                         cmd.Parameters.AddWithValue("@destinationPath", destinationPath);

@@ -69,7 +69,7 @@ namespace GatewayCommon.Helper
         /// </summary>
         private static string GetLogDirectoryFromLog4Net()
         {
-            foreach (log4net.Appender.IAppender a in log4net.LogManager.GetRepository(Assembly.GetEntryAssembly()).GetAppenders())
+            foreach (log4net.Appender.IAppender a in log4net.LogManager.GetRepository(Assembly.GetEntryAssembly() ?? typeof(LogManager).Assembly).GetAppenders())
                 if (a is log4net.Appender.FileAppender)
                 {
                     string fileAppender = (a as log4net.Appender.FileAppender).File;
