@@ -133,7 +133,8 @@ namespace GatewayService.Tests
             var rows = gw.Ask("portal", "SQL", new { sql = "SELECT id, name FROM customers ORDER BY id", connection_string = gw.ConnectionString });
             Assert.Equal("[{\"id\":\"1\",\"name\":\"Alice\"},{\"id\":\"2\",\"name\":\"Bob\"}]", rows["body"]["result"].ToString(Newtonsoft.Json.Formatting.None));
             Assert.Contains("no such table", Error(gw.Ask("portal", "SQL", new { sql = "SELECT * FROM missing_table", connection_string = gw.ConnectionString })));
-            Assert.True(Up(ServerType.Portal, "portal-t"));
+            // The details file is still being rewritten after the answer: a read may catch it half written.
+            Gateway.WaitFor(() => Up(ServerType.Portal, "portal-t"));
         }
 
         [Fact]
