@@ -64,7 +64,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Dropped_files_reach_capture_with_buyers_and_checksum()
+        public void DroppedFilesReachCaptureWithBuyersAndChecksum()
         {
             capture.KeepSuccessFiles = true;
             foreach (string checksum in new[] { Drop("a.pdf"), Drop("b.pdf") })
@@ -84,7 +84,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Refused_file_goes_to_error_and_back()
+        public void RefusedFileGoesToErrorAndBack()
         {
             gw.Post("capture/refuse", "");
             string checksum = Drop("r.pdf");
@@ -99,7 +99,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Read_only_file_has_one_row_until_it_goes_through()
+        public void ReadOnlyFileHasOneRowUntilItGoesThrough()
         {
             string checksum = Drop("ro.pdf"), file = Path.Combine(folder, "ro.pdf");
             File.SetAttributes(file, FileAttributes.ReadOnly);
@@ -113,7 +113,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Old_success_files_and_old_logs_are_archived()
+        public void OldSuccessFilesAndOldLogsAreArchived()
         {
             string old = Path.Combine(folder, "InProgress", "x", "Success", Guid.NewGuid().ToString()), recent = old + "1";
             foreach (string dir in new[] { old, recent })
@@ -137,7 +137,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Inaccessible_folder_is_reported_once()
+        public void InaccessibleFolderIsReportedOnce()
         {
             string missing = folder + "-missing", message = Resource.GatewayUI_Absorption_FolderNotFound + " " + missing;
             capture.Folders = new List<Folder> { new Folder { Path = missing } };
@@ -147,7 +147,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Unreachable_server_puts_the_file_in_error()
+        public void UnreachableServerPutsTheFileInError()
         {
             int? port = capture.Port;
             capture.Port = 1;

@@ -121,14 +121,14 @@ namespace GatewayService.Tests
         static string Error(JObject answer) => (string)answer["body"]["error"];
 
         [Fact]
-        public void Links_come_up()
+        public void LinksComeUp()
         {
             Assert.Contains("\"senderId\":\"gw-test\"", gw.Get("portal/links"));
             Assert.Contains("\"senderId\":\"gw-test\"", gw.Get("capture/links"));
         }
 
         [Fact]
-        public void Sql_returns_rows_or_the_error()
+        public void SqlReturnsRowsOrTheError()
         {
             var rows = gw.Ask("portal", "SQL", new { sql = "SELECT id, name FROM customers ORDER BY id", connection_string = gw.ConnectionString });
             Assert.Equal("[{\"id\":\"1\",\"name\":\"Alice\"},{\"id\":\"2\",\"name\":\"Bob\"}]", rows["body"]["result"].ToString(Newtonsoft.Json.Formatting.None));
@@ -138,14 +138,14 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Sql_check_connection()
+        public void SqlCheckConnection()
         {
             Assert.Null(Error(gw.Ask("portal", "SQL_CHECK_CONNECTION", new { connection_string = gw.ConnectionString })));
             Assert.Contains("NoDriver", Error(gw.Ask("portal", "SQL_CHECK_CONNECTION", new { connection_string = "Driver=NoDriver" })));
         }
 
         [Fact]
-        public void FileDownload_saves_the_served_file()
+        public void FileDownloadSavesTheServedFile()
         {
             string token = CaptureWsHelper.GetToken(GatewayUtility.GetCaptureConfigById("capture-t"));
             string output = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
@@ -156,7 +156,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Invalid_requests_get_an_error_answer()
+        public void InvalidRequestsGetAnErrorAnswer()
         {
             var answers = new[] { gw.Ask("portal", "NOPE", new { }), JObject.Parse(gw.Post("portal/sendraw", "not json")), gw.Ask("portal", "SQL", null) };
             Assert.Equal(new[] { "UNDEFINED", "UNDEFINED", "SQL" }, answers.Select(a => (string)a["type"]));
@@ -167,7 +167,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Asked_actions_stop_and_start_a_link()
+        public void AskedActionsStopAndStartALink()
         {
             new GatewayAction("capture-t", AskedAction.Stop).Save("capture-t");
             Gateway.WaitFor(() => !File.Exists(Path.Combine(GatewayConst.GatewayAskedActionsFolder, "capture-t.json")));
@@ -179,7 +179,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Reload_starts_an_added_config_and_retries_a_refused_token()
+        public void ReloadStartsAnAddedConfigAndRetriesARefusedToken()
         {
             var config = GatewayConfig.GatewayConfigInstance;
             config.PortalConfigs.Add(gw.Portal("portal-late", "wrong"));
@@ -199,7 +199,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Dropped_link_reconnects()
+        public void DroppedLinkReconnects()
         {
             gw.Post("capture/drop", "");
             Gateway.WaitFor(() => Last(ServerType.Capture, "capture-t") == Resource.Gateway_MessageReconnectionHappened);
@@ -207,7 +207,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Service_stop_ends_each_link_with_the_stopped_message()
+        public void ServiceStopEndsEachLinkWithTheStoppedMessage()
         {
             GatewayProcess.Stop(ServerType.SERVICE, null);
             Assert.False(Up(ServerType.Portal, "portal-t") || Up(ServerType.Capture, "capture-t"));
@@ -217,7 +217,7 @@ namespace GatewayService.Tests
         }
 
         [Fact]
-        public void Portal_api_key_and_capture_buyers()
+        public void PortalApiKeyAndCaptureBuyers()
         {
             var proxy = GatewayConfig.GatewayConfigInstance.ProxyConfig;
             var portal = new PortalConfig { Address = "localhost", Port = gw.PortalPort, UseSSL = true, Login = "admin", Password = "admin-pass" };

@@ -62,7 +62,7 @@ public class SageOMTests : IDisposable
     [InlineData(AnalyticVentilateGrid, 4, "Repartition region", "Grille generale")]
     [InlineData(FinancialPeriod, 2, "StartDate", "\"EndDate\":0")]
     [InlineData(FreeInformation, 1, "Projet", "Quantite")]
-    public void Import_ReturnsTheCompanyItems_LeavingSleepingOnesOut(GatewayEnum.ImportType type, int count, string present, string absent)
+    public void ImportReturnsTheCompanyItemsLeavingSleepingOnesOut(GatewayEnum.ImportType type, int count, string present, string absent)
     {
         var body = Import(type);
 
@@ -74,7 +74,7 @@ public class SageOMTests : IDisposable
     }
 
     [Fact]
-    public void Export_WritesPurchaseForeignSaleAndNewAccounts()
+    public void ExportWritesPurchaseForeignSaleAndNewAccounts()
     {
         var purchase = Entry("P1", "ACH", "OMFIELD_INVOICEDATE|15/03/2024|OMFIELD_INVOICENUMBER|F-2024-001|OMFIELD_MEDIA|scan.pdf",
             Line("FOU001", 1200, "CREDIT", Supplier),
@@ -114,7 +114,7 @@ public class SageOMTests : IDisposable
     }
 
     [Fact]
-    public void Export_FailsUnbalancedEntryAndUnknownJournal_WritesTheOthers()
+    public void ExportFailsUnbalancedEntryAndUnknownJournalWritesTheOthers()
     {
         var body = Export("demo",
             Entry("U1", "ACH", Dates, Line("FOU002", 100, "CREDIT", Supplier), Line("607000", 90, "DEBIT")),
@@ -128,14 +128,14 @@ public class SageOMTests : IDisposable
     }
 
     [Fact]
-    public void WrongDatabaseOrPassword_AnswersTheReason()
+    public void WrongDatabaseOrPasswordAnswersTheReason()
     {
         Assert.Contains("'NODB' not found", Import(Journal, "NODB").Error);
         Assert.Contains("Wrong user name or password", Export("bad", Entry("E", "ACH", Dates)).Error);
     }
 
     [Fact]
-    public void PieceNumber_FromTheDocument_OrNoneForAManualJournal()
+    public void PieceNumberFromTheDocumentOrNoneForAManualJournal()
     {
         Export("demo",
             Entry("G", "ACH", Dates + "|OMFIELD_PIECENUMBER|F123", Line("FOU002", 10, "CREDIT", Supplier), Line("607000", 10, "DEBIT")),
@@ -147,7 +147,7 @@ public class SageOMTests : IDisposable
     }
 
     [Fact]
-    public void NewVatAccount_TakesASuffixedCodeWhenItsCodeIsUsed()
+    public void NewVatAccountTakesASuffixedCodeWhenItsCodeIsUsed()
     {
         Export("demo", Entry("V", "ACH", Dates, Line("FOU002", 12, "CREDIT", Supplier),
             Line("4445660", 12, "DEBIT", ",accountType:'VATAccount',accountVATRate:20")));

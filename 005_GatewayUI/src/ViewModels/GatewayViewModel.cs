@@ -1393,8 +1393,8 @@ namespace GatewayUI.ViewModels
                 string detailPortalFilePath = string.Empty;
                 if (serverType == GatewayEnum.ServerType.Capture && !String.IsNullOrEmpty(idConfig))
                     detailCaptureFilePath = Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json");
-                if (serverType == GatewayEnum.ServerType.Capture && !String.IsNullOrEmpty(idConfig))
-                    detailPortalFilePath = Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json");
+                if (serverType == GatewayEnum.ServerType.Portal && !String.IsNullOrEmpty(idConfig))
+                    detailPortalFilePath = Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json");
 
                 var readConfigResult = (serverType == GatewayEnum.ServerType.Portal) ? GatewayUtility.ReadConfigDetailsStatus(detailPortalFilePath) : GatewayUtility.ReadConfigDetailsStatus(detailCaptureFilePath);
 
