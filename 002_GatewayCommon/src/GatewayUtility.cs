@@ -25,12 +25,18 @@ namespace GatewayCommon
     {
         /// <summary>
         /// Configures log4net from the log4net section of an exe config file. The path may use
-        /// backslashes on any system.
+        /// backslashes on any system. The debug mode of the configuration sets the root level to
+        /// DEBUG; otherwise the file's level stays.
         /// </summary>
         public static void InitLog4net(string configFile)
         {
             FileInfo file = new FileInfo(configFile.Replace('\\', Path.DirectorySeparatorChar));
-            log4net.Config.XmlConfigurator.Configure(log4net.LogManager.GetRepository(Assembly.GetEntryAssembly() ?? typeof(GatewayUtility).Assembly), file);
+            var repository = log4net.LogManager.GetRepository(Assembly.GetEntryAssembly() ?? typeof(GatewayUtility).Assembly);
+            log4net.Config.XmlConfigurator.Configure(repository, file);
+            if (File.Exists(GatewayConst.ConfigFile) && new GatewayConfig().Load().EnableDebugMode)
+            {
+                ((log4net.Repository.Hierarchy.Hierarchy)repository).Root.Level = log4net.Core.Level.Debug;
+            }
         }
 
         /// <summary>

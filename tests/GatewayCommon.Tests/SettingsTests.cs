@@ -1,7 +1,12 @@
+using System.Collections;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using GatewayCommon;
 using GatewayCommon.Configuration;
 using GatewayCommon.Configuration.Capture;
+using GatewayCommon.Resources;
 using GatewayCommon.Utility;
 using Xunit;
 
@@ -53,6 +58,23 @@ namespace GatewayCommon.Tests
             Assert.True(config.CaptureConfigOn);
             Assert.Equal(GatewayConst.MaxGatewayMessages, config.MaxGatewayMessages);
         }
+
+        [Fact]
+        public void EveryLanguageHasEveryTextWithItsPlaceholders()
+        {
+            var neutral = Resource.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false);
+            foreach (string language in new[] { GatewayConst.LangFr, GatewayConst.LangIt, GatewayConst.LangDe, GatewayConst.LangEs, GatewayConst.LangPt })
+            {
+                var translated = Resource.ResourceManager.GetResourceSet(new CultureInfo(language).Parent, true, false);
+                foreach (DictionaryEntry text in neutral)
+                {
+                    string value = translated.GetString((string)text.Key);
+                    Assert.True(value != null && Placeholders(value) == Placeholders((string)text.Value), language + ": " + text.Key);
+                }
+            }
+        }
+
+        static string Placeholders(string text) => string.Concat(Regex.Matches(text, @"\{\d+\}|%[A-Z ]+%").Cast<Match>().Select(m => m.Value).OrderBy(v => v));
 
         [Fact]
         public void CaptureKeyWrittenUnderOneKeyNameReadsBackEverywhere()

@@ -199,6 +199,19 @@ namespace GatewayService.Tests
         }
 
         [Fact]
+        public void CaptureSwitchReachesTheRunningService()
+        {
+            GatewayUtility.SaveOnOffConfig("CaptureConfigOn", false);
+            GatewayUtility.AskReloadConfig();
+            Gateway.WaitFor(() => !File.Exists(GatewayConst.ReloadConfigAskedActionFile));
+            Assert.False(Up(ServerType.Capture, "capture-t"));
+
+            GatewayUtility.SaveOnOffConfig("CaptureConfigOn", true);
+            GatewayUtility.AskReloadConfig();
+            Gateway.WaitFor(() => Up(ServerType.Capture, "capture-t"));
+        }
+
+        [Fact]
         public void DroppedLinkReconnects()
         {
             gw.Post("capture/drop", "");

@@ -1779,6 +1779,7 @@ namespace GatewayUI.ViewModels
                         }
                         break;
                 }
+                GatewayUtility.AskReloadConfig();
                 SelectServerTab(serverType);
             }
             catch (Exception ex)

@@ -242,10 +242,9 @@ namespace GatewayUI.ViewModels
         {
             get
             {
-                // Null when no date is chosen. In a custom .NET format, "/" is replaced by the
-                // current culture's date separator. This text is what the filter passes as the
-                // date.
-                return SelectedFilterDate?.ToString("dd/MM/yyyy");
+                // Null when no date is chosen. The date part of GatewayConst.DateFormat, the form
+                // Historic.Date is written in, so the filter's LIKE matches that day's rows.
+                return SelectedFilterDate?.ToString("yyyy-MM-dd");
             }
 
         }
