@@ -144,15 +144,13 @@ namespace GatewayCommon
         }
 
         /// <summary>
-        /// Reads a document date written as dd/MM/yyyy, yyyy-MM-dd or a millisecond timestamp.
-        /// Anything else, a missing value included, throws, which rejects the entry.
+        /// Reads a document date written as SageConst.DateFormat. Anything else, a missing value
+        /// included, throws, which rejects the entry.
         /// </summary>
         public static DateTime ParseToDate(string value, string requestId, string fieldName)
         {
-            if (DateTime.TryParseExact(value, new[] { SageConst.DateFormat, "yyyy-MM-dd" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+            if (DateTime.TryParseExact(value, SageConst.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                 return date;
-            if (long.TryParse(value, out long timestamp))
-                return UnixTimeStampToDateTimeTooLong(timestamp);
             LogManager.Error($"[{requestId}] - Invalid date {fieldName} : '{value}'", typeof(GatewayUtility));
             throw new FormatException($"Invalid date for {fieldName} : '{value}'");
         }

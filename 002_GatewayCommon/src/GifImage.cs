@@ -1,7 +1,8 @@
 namespace GatewayCommon
 {
     /// <summary>
-    /// Image shown while a window waits for a long operation (the loading animation).
+    /// A plain image in the loading panel of a window that waits for a long operation; it has no
+    /// source and does not animate: the panel's loading text is what the user sees.
     /// </summary>
     public class GifImage : System.Windows.Controls.Image
     {

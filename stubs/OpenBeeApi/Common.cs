@@ -12,8 +12,6 @@ namespace OpenBeeApi.Common
     /// <summary>Position sent with a request; the gateway never sets one.</summary>
     public class GPSInfos
     {
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
     }
 
     /// <summary>Error answered by the server: its JSON <c>code</c> and <c>message</c>.</summary>
@@ -29,12 +27,9 @@ namespace OpenBeeApi.Common
 
     public static class Utility
     {
-        /// <summary>Appends the position, when there is one, to the query of url.</summary>
+        /// <summary>Would add the request's position to url; the gateway sends none, so url stays.</summary>
         public static void AffectGPSInfosParamsToGetRequest(ObWsRequest request, ref string url)
         {
-            GPSInfos gps = request.GpsInfos;
-            if (gps != null)
-                url += (url.Contains("?") ? "&" : "?") + FormattableString.Invariant($"latitude={gps.Latitude}&longitude={gps.Longitude}");
         }
 
         /// <summary>
@@ -95,7 +90,6 @@ namespace OpenBeeApi.Common.Request
         public string Url { get; }
         public WebProxy Proxy { get; }
         public int Timeout { get; }
-        public GPSInfos GpsInfos { get; }
         public bool KeepAlive { get; }
 
         public ObWsRequest(string login, string password, string apiKey, string address, string port, bool useSSL,
@@ -114,7 +108,6 @@ namespace OpenBeeApi.Common.Request
             Url = (useSSL ? "https" : "http") + "://" + address + (string.IsNullOrEmpty(port) ? "" : ":" + port);
             Proxy = proxy;
             Timeout = timeout;
-            GpsInfos = gpsInfos;
         }
     }
 
@@ -128,9 +121,7 @@ namespace OpenBeeApi.Common.Request
         /// <summary>Creates WebRequest for request.Url + path and applies the request's parameters.</summary>
         protected void Prepare(ObWsRequest request, string path)
         {
-            string url = request.Url + path;
-            Utility.AffectGPSInfosParamsToGetRequest(request, ref url);
-            WebRequest = (HttpWebRequest)System.Net.WebRequest.Create(url);
+            WebRequest = (HttpWebRequest)System.Net.WebRequest.Create(request.Url + path);
             AffectParams(request);
         }
 

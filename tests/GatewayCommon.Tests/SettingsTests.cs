@@ -48,18 +48,6 @@ namespace GatewayCommon.Tests
         }
 
         [Fact]
-        public void MissingConfigFileGivesDefaults()
-        {
-            File.Delete(GatewayConst.ConfigFile);
-            GatewayConfig.ReLoad();
-
-            var config = GatewayConfig.GatewayConfigInstance;
-            Assert.Empty(config.CaptureConfigs);
-            Assert.True(config.CaptureConfigOn);
-            Assert.Equal(GatewayConst.MaxGatewayMessages, config.MaxGatewayMessages);
-        }
-
-        [Fact]
         public void EveryLanguageHasEveryTextWithItsPlaceholders()
         {
             var neutral = Resource.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false);

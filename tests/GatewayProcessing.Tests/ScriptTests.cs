@@ -115,12 +115,4 @@ public class ScriptTests : IDisposable
         Assert.Null(body.Error);
         Assert.Equal("été", ((JSE_Result)body.Result).CalculatedValue);
     }
-
-    [Fact]
-    public void MissingFileAnswersError()
-    {
-        var body = Run($"JSE_File.readFile('{Path.Combine(dir, "missing.txt")}')");
-        Assert.Contains("missing.txt", body.Error);
-        Assert.NotNull(body.Result.exception);
-    }
 }

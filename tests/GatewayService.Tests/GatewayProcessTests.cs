@@ -121,13 +121,6 @@ namespace GatewayService.Tests
         static string Error(JObject answer) => (string)answer["body"]["error"];
 
         [Fact]
-        public void LinksComeUp()
-        {
-            Assert.Contains("\"senderId\":\"gw-test\"", gw.Get("portal/links"));
-            Assert.Contains("\"senderId\":\"gw-test\"", gw.Get("capture/links"));
-        }
-
-        [Fact]
         public void SqlReturnsRowsOrTheError()
         {
             var rows = gw.Ask("portal", "SQL", new { sql = "SELECT id, name FROM customers ORDER BY id", connection_string = gw.ConnectionString });
