@@ -102,6 +102,8 @@ public class SageOMTests : IDisposable
         Assert.Equal(new[] { "COM 600", "PROD 400" }, p[2]["Analytiques"].Select(a => a["CA_Num"] + " " + a["EA_Montant"]));
         Assert.Equal("P42", (string)p[2]["InfoLibre"]["Projet"]);
         Assert.Equal("45660", (string)p[3]["TA_Code"]);
+        // The general lines after the supplier's line take it as their counterpart.
+        Assert.All(p.Skip(2), e => Assert.Equal("FOU001 401000", e["CT_NumCont"] + " " + e["CG_NumCont"]));
         Assert.All(p, e => Assert.Equal("scan.pdf", (string)e["Medias"][0]["ME_Fichier"]));
         // Converted to euros, the last line takes what balances the piece (22.92 on its own).
         var s = Piece(company, "1");

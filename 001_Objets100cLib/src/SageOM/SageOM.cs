@@ -550,7 +550,7 @@ namespace SageOM
                 if (!string.IsNullOrEmpty(lineAccountEntry.GenericAccountNumber))
                 {
                     //is a third part line
-                    ExportAccountEntryThirdPartLine(encoder, accountEntry, lineAccountEntry, invoiceDate, companyDevise, lastLine == lineAccountEntry, baseCompta, tiersContrepartie, requestId);
+                    ExportAccountEntryThirdPartLine(encoder, accountEntry, lineAccountEntry, invoiceDate, companyDevise, lastLine == lineAccountEntry, baseCompta, ref tiersContrepartie, requestId);
                 }
                 else
                 {
@@ -808,7 +808,7 @@ namespace SageOM
             return value;
         }
 
-        private static void ExportAccountEntryThirdPartLine(IPMEncoder encoder, AccountEntry pEntry, LineAccountEntry pLine, DateTime pInvoiceDate, IBPDevise2 companyDevise, bool isLastLine, IBSCPTAApplication3 baseCompta, Tuple<IBOCompteG3, IBOTiers3> tiersContrepartie, string requestId)
+        private static void ExportAccountEntryThirdPartLine(IPMEncoder encoder, AccountEntry pEntry, LineAccountEntry pLine, DateTime pInvoiceDate, IBPDevise2 companyDevise, bool isLastLine, IBSCPTAApplication3 baseCompta, ref Tuple<IBOCompteG3, IBOTiers3> tiersContrepartie, string requestId)
         {
             LogManager.Info(string.Format("[{0}] - Export Document {1} create thirdPart Line label : {2} account : {3} ( {4} ) amount : {5}", requestId, pEntry.Id, pLine.LabelLine, pLine.AccountNumber, pLine.GenericAccountNumber, pLine.Amount), typeof(SageOM));
 
@@ -1201,7 +1201,7 @@ namespace SageOM
                             // enabled, so lines may already be attached to the written entry.
                             foreach (IBOEcritureA3 current in pEcriture.FactoryEcritureA.List)
                             {
-                                if (current.CompteA.Analytique.A_Intitule == ventilatedPlan.Plan.Name)
+                                if (current.CompteA.Analytique.A_Intitule == ventilatedPlan.Plan?.Name)
                                 {
                                     current.Remove();
                                 }
