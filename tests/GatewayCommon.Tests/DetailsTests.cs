@@ -33,6 +33,10 @@ namespace GatewayCommon.Tests
             Details(false, 2, 4, 6, 7).Save(ServerType.Capture, "c2");
 
             Assert.True(GatewayDetails.GetInstance(ServerType.Capture, "c1").GatewayStatus);
+            Details(true, 1).Save(ServerType.Portal, "p1");
+            Details(false, 2).Save(ServerType.Portal, "p2");
+            Assert.Equal("True m1 False m2", string.Join(" ", new[] { "p1", "p2" }.Select(id => GatewayDetails.GetInstance(ServerType.Portal, id))
+                .Select(d => d.GatewayStatus + " " + d.GatewayMessages.Single().Message)));
             Assert.Equal(new[] { "m4", "m6", "m7" }, GatewayDetails.GetInstance(ServerType.Capture, "c2").GatewayMessages.Select(m => m.Message));
             var all = GatewayDetails.GetAllInstanceMessages(ServerType.Capture);
             Assert.Equal(new[] { "m5 one.local", "m6 two.local", "m7 two.local" }, all.Select(m => m.Message + " " + m.Address));

@@ -46,6 +46,10 @@ namespace GatewayCommon.Tests
 
             db.DeleteHistoricItem(readOnly.HistoricId);
             Assert.Equal(2, db.GetNumberOfPages(1, null));
+
+            db.HistoricItemInsertion("c1", 0, "/in/d.pdf", new List<string> { "Dan" }, "2024-01-04 10:00:00", Resource.HistoricUI_ReadOnlyError, "sum-d");
+            db.HistoricItemInsertion("c2", 0, "/other/d.pdf", new List<string> { "Eve" }, "2024-01-04 11:00:00", Resource.HistoricUI_ReadOnlyError, "sum-d");
+            Assert.Equal("/in/d.pdf:Dan|/other/d.pdf:Eve", Names(db.GetHistoricItemsWithErrorAndChecksum("sum-d")));
         }
 
         [Fact]

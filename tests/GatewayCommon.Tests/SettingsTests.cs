@@ -29,6 +29,10 @@ namespace GatewayCommon.Tests
                 RemoteFolderParams = new RemoteFolderParams { Login = "r", Password = "remote-secret" } });
             config.CaptureConfigs.Add(capture);
 
+            // A save that cannot write leaves the passwords as they were for the next one.
+            Directory.CreateDirectory(GatewayConst.ConfigurationFolder);
+            using (new FileStream(GatewayConst.ConfigFile, FileMode.OpenOrCreate, FileAccess.Read, FileShare.None))
+                Assert.ThrowsAny<IOException>(() => config.Save());
             config.Save();
 
             string xml = File.ReadAllText(GatewayConst.ConfigFile);
@@ -70,6 +74,11 @@ namespace GatewayCommon.Tests
             string cipher = System.Convert.ToBase64String(Encryption.Encrypt("k-42", "CAPTURE_SYMMETRIC_KEY_PLACEHOLDER"));
 
             Assert.Equal("k-42", new CaptureConfig { ApiKey = cipher }.ApiKey);
+            var capture = new CaptureConfig();
+            capture.SetApiKeyAndEncryptIt("k-1");
+            Assert.Equal("k-1", capture.ApiKey);
+            capture.SetApiKeyAndEncryptIt("k-2");
+            Assert.Equal("k-2", capture.ApiKey);
             Assert.Equal("k-42", Encryption.DecryptApiKey(cipher, "<api-key-encryption-key>"));
             // An already decrypted value (as held in memory) passes through unchanged.
             Assert.Equal("k-42", Encryption.DecryptApiKey("k-42", "<api-key-encryption-key>"));

@@ -71,7 +71,8 @@ namespace GatewayService.Tests
             {
                 Historic row = Row(checksum, 1);
                 Assert.Matches(@"[\\/]InProgress[\\/]capture-t[\\/]Success[\\/].{36}[\\/][ab]\.pdf$", row.DocumentPath);
-                Assert.True(File.Exists(row.DocumentPath));
+                // Nothing holds the file once it is sent.
+                new FileStream(row.DocumentPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
                 Assert.Equal("North Supplies, South Trading", row.CaptureBuyers);
                 Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", row.Date);
                 var doc = JArray.Parse(gw.Get("capture/documents")).Single(d => (string)d["checksum"] == checksum);

@@ -73,6 +73,7 @@ namespace GatewayCommon.Configuration
         {
             string encryptedApiKey = Convert.ToBase64String(GatewayCommon.Utility.Encryption.Encrypt(apiKey, "ENCRYPTION_KEY_PLACEHOLDER"));
             this._apiKey = encryptedApiKey;
+            this._apiKeyDecrypted = string.Empty;
         }
 
         public object Clone()

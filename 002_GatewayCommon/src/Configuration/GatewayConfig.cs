@@ -85,23 +85,26 @@ namespace GatewayCommon.Configuration
         }
 
         /// <summary>
-        /// Encrypts in place, writes, then decrypts again. If the write throws, the passwords on
-        /// this object stay encrypted.
+        /// Encrypts in place, writes, then decrypts again, also when the write throws.
         /// </summary>
         public void Save()
         {
             EncryptPasswords();
 
-            // The id is set on the singleton, not on this; when this is a different instance, the
-            // generated id is not in the file written below.
-            if (string.IsNullOrEmpty(GatewayConfigInstance.GatewayId))
+            // An empty id is generated here and written with the rest of this configuration.
+            if (string.IsNullOrEmpty(GatewayId))
             {
-                GatewayConfigInstance.GatewayId = Environment.MachineName + GatewayConst.UnderscoreSeparator + Guid.NewGuid().ToString();
+                GatewayId = Environment.MachineName + GatewayConst.UnderscoreSeparator + Guid.NewGuid().ToString();
             }
 
-            ObjectXMLSerializer<GatewayConfig>.Save(this, GatewayConst.ConfigFile);
-
-            DecryptPasswords(this);
+            try
+            {
+                ObjectXMLSerializer<GatewayConfig>.Save(this, GatewayConst.ConfigFile);
+            }
+            finally
+            {
+                DecryptPasswords(this);
+            }
         }
 
         /// <summary>

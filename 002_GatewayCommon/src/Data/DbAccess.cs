@@ -341,13 +341,12 @@ namespace GatewayCommon.Data
                     myConnection.Open();
                     using (SQLiteCommand cmd = myConnection.CreateCommand())
                     {
-                        // group_concat with no GROUP BY folds every match into one row; when
-                        // nothing matches, that row has NULL columns and the IsDBNull check below
-                        // skips it.
+                        // One row per matching history item, its buyers joined by group_concat.
                         cmd.CommandText = "SELECT H.* ,group_concat(DB.BuyerName, ', ') AS BuyerNames" +
                                             " FROM Historic H " +
                                              "INNER JOIN DocumentBuyer DB ON H.HistoricId = DB.HistoricId" +
-                                             " WHERE H.Checksum = @checksum and H.Error = @error";
+                                             " WHERE H.Checksum = @checksum and H.Error = @error" +
+                                             " GROUP BY H.HistoricId";
 
                         cmd.Parameters.AddWithValue("@checksum", checksum);
                         cmd.Parameters.AddWithValue("@error", Resource.HistoricUI_ReadOnlyError);

@@ -37,15 +37,10 @@ namespace GatewayCommon.Details
                 switch (serverType)
                 {
                     case GatewayEnum.ServerType.Portal:
-                        // The portal instance is loaded once and then reused, so a later call with
-                        // a different id still returns the first one until ReLoad replaces it.
-                        if (GatewayDetails.portalInstance == null)
-                        {
-                            GatewayDetails.portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"));
-                        }
+                        // Each instance is read from disk again on every call, for the id asked.
+                        GatewayDetails.portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"));
                         return GatewayDetails.portalInstance;
                     case GatewayEnum.ServerType.Capture:
-                        // The capture instance is read from disk again on every call.
                         GatewayDetails.captureInstance = Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json"));
                         return GatewayDetails.captureInstance;
                 }
@@ -261,7 +256,7 @@ namespace GatewayCommon.Details
                     }
                 } while (!isSuccess && nbtries <= 100);
 
-                if (nbtries >= 100)
+                if (!isSuccess)
                 {
                     LogManager.Error("Nb max tries exceeded updating Serialized Messages", typeof(GatewayDetails), error);
                 }

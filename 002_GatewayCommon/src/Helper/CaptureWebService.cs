@@ -18,8 +18,8 @@ namespace GatewayCommon.Helper
         {
             string strUrl = obWsRequest.Url + WsUnRegister;
 
-            WebRequest = System.Net.WebRequest.Create(strUrl) as HttpWebRequest;
             OpenBeeApi.Common.Utility.AffectGPSInfosParamsToGetRequest(obWsRequest, ref strUrl);
+            WebRequest = System.Net.WebRequest.Create(strUrl) as HttpWebRequest;
             AffectParams(obWsRequest);
         }
 

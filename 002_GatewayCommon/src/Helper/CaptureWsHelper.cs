@@ -32,7 +32,7 @@ namespace GatewayCommon.Helper
                     // Set authorization header
                     client.DefaultRequestHeaders.Add("apikey", Encryption.DecryptApiKey(captureConfig?.ApiKey, ApiKeyEncryptionKey));
                     // Create request
-                    var wsRequest = new MultipartFormDataContent();
+                    using var wsRequest = new MultipartFormDataContent();
 
 
                     // Add checksum
@@ -86,7 +86,7 @@ namespace GatewayCommon.Helper
                     // Set authorization header
                     client.DefaultRequestHeaders.Add("apikey", Encryption.DecryptApiKey(captureConfig?.ApiKey, ApiKeyEncryptionKey));
                     // Create request
-                    var wsRequest = new MultipartFormDataContent();
+                    using var wsRequest = new MultipartFormDataContent();
 
                     // Add checksum
                     wsRequest.Add(new StringContent(checksum), "OB-CHECKSUM");

@@ -210,11 +210,10 @@ namespace GatewayCommon.Helper
             string apiKey = string.Empty;
             ObResponseGetApiKeys respGetApiKey = null;
             ObResponseAddApiKeys obResponseAdd = null;
+            if (String.IsNullOrEmpty(serverConfig.Address) || serverConfig.Port == null || String.IsNullOrEmpty(serverConfig.Login) || String.IsNullOrEmpty(serverConfig.Password))
+                throw new Exception(Resource.Gateway_FieldsMandatoryNotEntered);
             try
             {
-
-                if (String.IsNullOrEmpty(serverConfig.Address) || serverConfig.Port == null || String.IsNullOrEmpty(serverConfig.Login) || String.IsNullOrEmpty(serverConfig.Password))
-                    throw new Exception(Resource.Gateway_FieldsMandatoryNotEntered);
 
                 respGetApiKey = WSRestV3Facade.GetApiKeys(new OpenBeeApi.WSRestV3Request.ApiKey.ObRequestGetApiKeys(CreateObWsRequest(serverConfig, proxyConfig)));
                 // A key is created when the server returns no list, an empty list, or no key
@@ -271,11 +270,10 @@ namespace GatewayCommon.Helper
         {
             LogManager.Debug("Start ValidateApiKey", typeof(DMSHelper), null);
             ObResponseGetApiKeys respGetApiKey = null;
+            if (String.IsNullOrEmpty(serverConfig.ApiKey))
+                throw new Exception(Resource.Gateway_EmptyApiKey);
             try
             {
-
-                if (String.IsNullOrEmpty(serverConfig.ApiKey))
-                    throw new Exception(Resource.Gateway_EmptyApiKey);
 
                 respGetApiKey = WSRestV3Facade.GetApiKeys(new OpenBeeApi.WSRestV3Request.ApiKey.ObRequestGetApiKeys(CreateObWsRequest(serverConfig, proxyConfig)));
                 if (respGetApiKey.ApiKeys == null || !respGetApiKey.ApiKeys.Any())
@@ -294,7 +292,7 @@ namespace GatewayCommon.Helper
             catch (Exception ex)
             {
                 LogManager.Error("Error ValidateApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, Exception));
+                throw new Exception(ex.Message == Resource.Gateway_NoApiKeyFound ? ex.Message : GetExceptionMessage(ex, Exception));
             }
             finally
             {

@@ -80,6 +80,8 @@ namespace GatewayCommon.Helper
             return string.Equals(Message, message.Message) && string.Equals(Color, message.Color);
         }
 
+        public override int GetHashCode() => (Message, Color).GetHashCode();
+
         public event PropertyChangedEventHandler PropertyChanged;
         protected void OnPropertyChanged(string propertyName)
         {

@@ -121,8 +121,12 @@ namespace GatewayCommon.Helper
                             string fileName = Path.GetFileName(f.FilePath);
                             archive.CreateEntryFromFile(f.FilePath, fileName, System.IO.Compression.CompressionLevel.Optimal);
                             Info(fileName + " zip in " + zipFileName + ". File deleted", typeof(LogManager), null);
-                            File.Delete(f.FilePath);
                         }
+                    }
+                    // The sources are deleted only once the archive is written and closed.
+                    foreach (var f in gp)
+                    {
+                        File.Delete(f.FilePath);
                     }
                 }
             }

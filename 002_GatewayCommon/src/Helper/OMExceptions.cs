@@ -4,14 +4,14 @@ using System;
 namespace GatewayCommon.Helper
 {
     /// <summary>
-    /// Base for the gateway's object-manager errors. Only the message reaches the base Exception,
-    /// and the inner exception is kept in _innerException.
+    /// Base for the gateway's object-manager errors. The message and the inner exception reach the
+    /// base Exception.
     /// </summary>
     public class OBSageOMException : Exception
     {
         private Exception _innerException;
 
-        public OBSageOMException(string message, Exception innerException) : base(message)
+        public OBSageOMException(string message, Exception innerException) : base(message, innerException)
         {
             _innerException = innerException;
         }
