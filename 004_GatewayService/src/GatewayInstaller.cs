@@ -110,7 +110,7 @@ namespace GatewayService
 
                     // The service account under CaptureConfig takes precedence over the top-level
                     // ServiceAccount. If neither exists, the account stays LocalSystem.
-                    RemoteFolderParams remoteFolder = gatewayConfig?.CaptureConfig != null ? gatewayConfig.CaptureConfig.ServiceAccount : gatewayConfig?.ServiceAccount;
+                    RemoteFolderParams remoteFolder = gatewayConfig?.CaptureConfig?.ServiceAccount ?? gatewayConfig?.ServiceAccount;
 
                     if (remoteFolder != null)
                     {
