@@ -253,6 +253,7 @@ namespace GatewayUI.ViewModels
                 {
                     if (SelectedBuyers != null)
                     {
+                        tooltipSelectedBuyers = string.Empty;
                         foreach (var buyer in SelectedBuyers)
                         {
                             tooltipSelectedBuyers = tooltipSelectedBuyers + buyer.Key.ToString() + " ";
@@ -454,7 +455,7 @@ namespace GatewayUI.ViewModels
                         }
 
                         // If no capture matches the id, the exception lands in the catch below. It
-                        // is only logged, nothing is saved, and the window stays open.
+                        // is logged and shown, nothing is saved, and the window stays open.
                         GatewayConfig.GatewayConfigInstance.CaptureConfigs.Where(c => c.Id == _selectedCapture.Id).FirstOrDefault().Folders = listFolders;
 
                         // Saved before asking for a reload, so the reload reads the new folder
@@ -481,6 +482,7 @@ namespace GatewayUI.ViewModels
                     catch (Exception ex)
                     {
                         LogManager.Error("Error constructing configuration", typeof(AbsorptionCaptureViewModel), ex);
+                        System.Windows.MessageBox.Show(GatewayCommon.Resources.Resource.Gateway_ConfigurationSavingError, GatewayCommon.Resources.Resource.GatewayUI_Error, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                 }
             }
@@ -560,7 +562,7 @@ namespace GatewayUI.ViewModels
         {
             foreach (CaptureConfig captureConfigs in GatewayConfig.GatewayConfigInstance.CaptureConfigs.Except(GatewayConfig.GatewayConfigInstance.CaptureConfigs.Where(c => c.Id == _selectedCapture.Id)))
             {
-                foreach (Folder folder in captureConfigs.Folders)
+                foreach (Folder folder in captureConfigs.Folders ?? new List<Folder>())
                 {
                     if (folderPath == folder.Path)
                     {
@@ -610,9 +612,9 @@ namespace GatewayUI.ViewModels
                         {
                             FolderPath = folder.Path,
                             ConnectToNetworkFolder = folder.UseRemoteFolder,
-                            NetworkConfigDomain = folder.RemoteFolderParams.Domain,
-                            NetworkConfigUsername = folder.RemoteFolderParams.Login,
-                            NetworkConfigPassword = folder.RemoteFolderParams.Password,
+                            NetworkConfigDomain = folder.RemoteFolderParams?.Domain,
+                            NetworkConfigUsername = folder.RemoteFolderParams?.Login,
+                            NetworkConfigPassword = folder.RemoteFolderParams?.Password,
                             SelectedBuyers = GetSelectedBuyers(folder.Buyers)
                         });
                     }

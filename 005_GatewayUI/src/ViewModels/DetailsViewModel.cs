@@ -391,9 +391,9 @@ namespace GatewayUI.ViewModels
                 //changement de l'etat de la config server en fonction de son type
                 if (_serverType == GatewayEnum.ServerType.Capture)
                 {
-                    // A null selection throws here, and the catch below logs it. If no config
-                    // matches the Id, the flags are left as they are, but the file is still saved
-                    // and the action still sent.
+                    // A null selection throws here, and the catch below logs it and rethrows it to
+                    // DoStartStopService. If no config matches the Id, the flags are left as they
+                    // are, but the file is still saved and the action still sent.
                     CaptureConfig config = GatewayUtility.GetCaptureConfigById(SelectedServerConfig.Id);
                     if (config != null)
                     {
@@ -425,6 +425,7 @@ namespace GatewayUI.ViewModels
             catch (Exception ex)
             {
                 LogManager.Error($"An error occured on SetConfigurationStatus => {askedAction} - IdConnection = {SelectedServerConfig?.Id}", this.GetType(), ex);
+                throw;
             }
         }
 

@@ -667,7 +667,7 @@ namespace GatewayUI.ViewModels
             bool ignoreProxy = false;
             try
             {
-                WebClient webClient = new WebClient();
+                using WebClient webClient = new WebClient();
                 webClient.Proxy = DMSHelper.CreatProxy(proxyConfig,out ignoreProxy);
                 webClient.DownloadString(GatewayConst.ProxyValidationAdress);
             }
@@ -1075,9 +1075,10 @@ namespace GatewayUI.ViewModels
                 }
 
                 var ProxyConfig = GetProxyConfig();
-                // Only a proxy that differs from the stored one is validated and tested live. An
-                // unchanged proxy skips both the field checks and the network call.
-                if (!GatewayConfig.GatewayConfigInstance.ProxyConfig.Equals(ProxyConfig))
+                // Only a proxy that differs from the stored one, or that has none stored, is
+                // validated and tested live. An unchanged proxy skips both the field checks and the
+                // network call.
+                if (GatewayConfig.GatewayConfigInstance.ProxyConfig?.Equals(ProxyConfig) != true)
                 {
                     if (ValidateProxyParams() && IsProxyConnectionValid(ProxyConfig))
                     {
@@ -1600,6 +1601,7 @@ namespace GatewayUI.ViewModels
             serverConfiguration.Port = serverConfig.Port;
             serverConfiguration.UserName = serverConfig.Login;
             serverConfiguration.PasswordPortal = serverConfig.Password;
+            serverConfiguration.ImportSleepingAccounts = (serverConfig as CaptureConfig)?.ImportSleepingAccounts ?? false;
         }
         /// <summary>
         /// Port is left unchanged, and the protocol goes back to https.

@@ -1341,9 +1341,9 @@ namespace GatewayUI.ViewModels
         /// <returns>configuration not added</returns>
         private bool ConfigurationAlreadyExist(ServerConfig serverConfigFromUI)
         {
-            // A match needs the same name, address, login and password. Port and protocol are not
-            // part of the match.
-            return ServerConfigs.Any(x => x.ConfigName == this.ConfigName && x.Address == this.ServerName && x.Login == this.UserName && x.Password == serverConfigFromUI.Password);
+            // A match needs another entry with the same name, address, login and password. Port and
+            // protocol are not part of the match.
+            return ServerConfigs.Any(x => x.ConfigName == this.ConfigName && x.Address == this.ServerName && x.Login == this.UserName && x.Password == serverConfigFromUI.Password && x.Id != SelectedServerConfig?.Id);
         }
 
         /// <summary>
@@ -1478,7 +1478,8 @@ namespace GatewayUI.ViewModels
                     PathOM = SelectedServerConfig.Id.GetCaptureConfigById().PathOM,
                     Folders = SelectedServerConfig.Id.GetCaptureConfigById().Folders,
                     ProcessFoldersWaitTime = SelectedServerConfig.Id.GetCaptureConfigById().ProcessFoldersWaitTime,
-                    KeepSuccessFiles = SelectedServerConfig.Id.GetCaptureConfigById().KeepSuccessFiles
+                    KeepSuccessFiles = SelectedServerConfig.Id.GetCaptureConfigById().KeepSuccessFiles,
+                    ImportSleepingAccounts = this.ImportSleepingAccounts
                 };
             }
 
@@ -1648,9 +1649,9 @@ namespace GatewayUI.ViewModels
         /// <returns>config name existance</returns>
         private bool ConfigurationNameAlreadyExist(ServerConfig serverConfigFromUI)
         {
-            // A null or empty name never conflicts. Otherwise, any entry with the same name
-            // counts.
-            return (!string.IsNullOrEmpty(serverConfigFromUI.ConfigName) && ServerConfigs.Any(x => x.ConfigName == serverConfigFromUI.ConfigName));
+            // A null or empty name never conflicts. Otherwise, any other entry with the same name
+            // counts; the entry being edited is not compared with itself.
+            return (!string.IsNullOrEmpty(serverConfigFromUI.ConfigName) && ServerConfigs.Any(x => x.ConfigName == serverConfigFromUI.ConfigName && x.Id != SelectedServerConfig?.Id));
         }
 
         /// <summary>
@@ -1804,7 +1805,8 @@ namespace GatewayUI.ViewModels
             // clear text. Protocol is not compared directly. A switch is still detected through
             // the port that the SelectedProtocol setter assigns: for a portal, http to https moves
             // Port from 8000 to 443.
-            return oldServerConfig.ConfigName != newServerConfig.ConfigName || oldServerConfig.Address != newServerConfig.Address || oldServerConfig.Login != newServerConfig.Login || oldServerConfig.Password.DecrypytPassword() != newServerConfig.Password || oldServerConfig.Port != newServerConfig.Port;
+            return oldServerConfig.ConfigName != newServerConfig.ConfigName || oldServerConfig.Address != newServerConfig.Address || oldServerConfig.Login != newServerConfig.Login || oldServerConfig.Password.DecrypytPassword() != newServerConfig.Password || oldServerConfig.Port != newServerConfig.Port
+                || (oldServerConfig as CaptureConfig)?.ImportSleepingAccounts != (newServerConfig as CaptureConfig)?.ImportSleepingAccounts;
         }
 
         /// <summary>
