@@ -117,7 +117,7 @@ namespace GatewayService.Tests
         }
 
         static bool Up(ServerType type, string id) => Gateway.Details(type, id).GatewayStatus;
-        static string Last(ServerType type, string id) => Gateway.Details(type, id).GatewayMessages.Last().Message;
+        static string Last(ServerType type, string id) => Gateway.Details(type, id).GatewayMessages.LastOrDefault()?.Message;
         static string Error(JObject answer) => (string)answer["body"]["error"];
 
         [Fact]
