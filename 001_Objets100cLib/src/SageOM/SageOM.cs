@@ -135,7 +135,7 @@ namespace SageOM
             {
                 LogManager.Error(logServerPart + string.Format("[{0}] - Failed to import {1}", requestId, requestBody.ImportType), typeof(SageOM), e);
                 retour.Error = Resource.Gateway_ExecuteOperationError + e.Message;
-                gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + retour.Error, "Red"));
+                gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + retour.Error, GatewayConst.ErrColor));
             }
             finally
             {
@@ -185,12 +185,7 @@ namespace SageOM
                 // excluded.
                 if (!supplier.CT_Sommeil && !supplier.CompteGPrinc.CG_Sommeil)
                 {
-                    var cgNum = supplier.CompteGPrinc.CG_Num;
-                    var ctIntitule = supplier.CT_Intitule;
-                    var ctNum = supplier.CT_Num;
-                    var escompte = supplier.TauxEscompte;
-                    var supplierAccount = new SupplierAccount(cgNum, ctIntitule, ctNum, escompte);
-                    supplierAccounts.Add(supplierAccount);
+                    supplierAccounts.Add(new SupplierAccount(supplier.CompteGPrinc.CG_Num, supplier.CT_Intitule, supplier.CT_Num, supplier.TauxEscompte));
                 }
             }
 
@@ -214,11 +209,7 @@ namespace SageOM
                 // Only taxes whose general account is active are returned.
                 if (!vat.CompteG.CG_Sommeil)
                 {
-                    var cgNum = vat.CompteG.CG_Num;
-                    var cgIntitule = vat.CompteG.CG_Intitule;
-                    var taTaux = vat.TA_Taux;
-                    var vatAccount = new VATAccount(cgNum, cgIntitule, taTaux, vat.CompteG.CG_Analytique);
-                    vatAccounts.Add(vatAccount);
+                    vatAccounts.Add(new VATAccount(vat.CompteG.CG_Num, vat.CompteG.CG_Intitule, vat.TA_Taux, vat.CompteG.CG_Analytique));
                 }
             }
 
@@ -243,11 +234,8 @@ namespace SageOM
                     // Only active purchase and sales journals are returned.
                     if (journal.JO_Type == JournalType.JournalTypeAchat || journal.JO_Type == JournalType.JournalTypeVente)
                     {
-                        var joNum = journal.JO_Num;
-                        var joIntitule = journal.JO_Intitule;
                         var joType = journal.JO_Type == JournalType.JournalTypeAchat ? GatewayEnum.JournalType.PURCHASE : GatewayEnum.JournalType.SALES;
-                        var journalAccount = new Journal(joNum, joIntitule, joType);
-                        journals.Add(journalAccount);
+                        journals.Add(new Journal(journal.JO_Num, journal.JO_Intitule, joType));
                     }
                 }
             }
@@ -266,14 +254,13 @@ namespace SageOM
             LogManager.Debug(logServerPart + string.Format("[{0}] - Start getting AnalyticVentilateGrids", requestId), typeof(SageOM));
 
             var listAVentilateGrid = new List<AVentilateGrid>();
-            AVentilateGrid aVentilate;
-            AnalyticalTypeValue aTypeValue;
             foreach (IBOModeleGrille grid in baseCompta.FactoryModeleGrille.List)
             {
                 if (grid.type == ModeleGrilleType.ModeleGrilleTypeAnalytique)
                 {
                     foreach (IBOModeleGrilleLigne line in grid.FactoryModeleGrilleLigne.List)
                     {
+                        AnalyticalTypeValue aTypeValue;
                         switch (line.EG_TRepart)
                         {
                             case RepartitionType.RepartitionTypeEquilib:
@@ -294,8 +281,7 @@ namespace SageOM
                                 break;
                         }
 
-                        aVentilate = new AVentilateGrid(grid.Intitule, line.CompteA.Analytique.A_Intitule, line.CompteA.CA_Num, aTypeValue, line.EG_VRepart);
-                        listAVentilateGrid.Add(aVentilate);
+                        listAVentilateGrid.Add(new AVentilateGrid(grid.Intitule, line.CompteA.Analytique.A_Intitule, line.CompteA.CA_Num, aTypeValue, line.EG_VRepart));
                     }
                 }
             }
@@ -337,11 +323,11 @@ namespace SageOM
             LogManager.Debug(logServerPart + string.Format("[{0}] - Start getting FreeInformation", requestId), typeof(SageOM));
 
             var infoLibreFields = new List<FreeInformation>();
-            foreach (IBIField i in baseCompta.FactoryEcriture.InfoLibreFields)
+            foreach (IBIField field in baseCompta.FactoryEcriture.InfoLibreFields)
             {
-                if (i.type.Equals(FieldType.FieldTypeCStr))
+                if (field.type.Equals(FieldType.FieldTypeCStr))
                 {
-                    infoLibreFields.Add(new FreeInformation { Name = i.Name });
+                    infoLibreFields.Add(new FreeInformation { Name = field.Name });
                 }
             }
 
@@ -359,7 +345,6 @@ namespace SageOM
             LogManager.Debug(logServerPart + string.Format("[{0}] - Start getting AnalyticBreakdownModel", requestId), typeof(SageOM));
 
             var listAnalyticBreakdown = new List<BasicPlan>();
-            BasicPlan pLine;
             foreach (IBPAnalytique3 analyticalPlannedClass in baseCompta.FactoryAnalytique.List)
             {
                 // Plans with an empty label are skipped. A failure on one plan is logged and the
@@ -373,13 +358,7 @@ namespace SageOM
                             // Only active detail sections are returned, one row per section.
                             if (!plannedSection.CA_Sommeil && plannedSection.CA_Type == CompteAType.CompteATypeDetail)
                             {
-                                var pName = analyticalPlannedClass.A_Intitule;
-                                var pPlanIntitule = analyticalPlannedClass.A_Intitule;
-                                var pValue = plannedSection.CA_Num;
-                                var pSectionIntitule = plannedSection.CA_Intitule;
-                                var pIsRequired = analyticalPlannedClass.A_Obligatoire;
-                                pLine = new BasicPlan(pName, pPlanIntitule, pValue, pSectionIntitule, pIsRequired.ToString());
-                                listAnalyticBreakdown.Add(pLine);
+                                listAnalyticBreakdown.Add(new BasicPlan(analyticalPlannedClass.A_Intitule, analyticalPlannedClass.A_Intitule, plannedSection.CA_Num, plannedSection.CA_Intitule, analyticalPlannedClass.A_Obligatoire.ToString()));
                             }
                         }
                     }
@@ -430,7 +409,7 @@ namespace SageOM
             {
                 LogManager.Error(logServerPart + string.Format("[{0}] - Export failed", requestId), typeof(SageOM), e);
                 sageExportResponseBody.Error = Resource.Gateway_ExecuteOperationError + e.Message;
-                gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + sageExportResponseBody.Error, "Red"));
+                gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + sageExportResponseBody.Error, GatewayConst.ErrColor));
             }
             finally
             {
@@ -459,7 +438,7 @@ namespace SageOM
                         + string.Format(Resource.Gateway_MessageSageExport_ExportedAccount, totalExported)
                         + string.Format(Resource.Gateway_MessageSageExport_FailedAccount, totalFailedExport);
 
-                    gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + exportResultMessage, "Red"));
+                    gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + exportResultMessage, GatewayConst.ErrColor));
                 }
                 else
                 {
@@ -467,7 +446,7 @@ namespace SageOM
                         + string.Format(Resource.Gateway_MessageSageExport_TotalAccount, totalExportSize)
                         + string.Format(Resource.Gateway_MessageSageExport_ExportedAccount, totalExported);
 
-                    gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + exportResultMessage, "Green"));
+                    gatewayDetails.AddGatewayMessage(new GatewayMessage(requestId + " : " + exportResultMessage, GatewayConst.SuccessColor));
                 }
 
                 LogManager.Info(string.Format("[{0}] - Export result details: {1}", requestId, exportResultMessage), typeof(SageOM));
@@ -515,14 +494,14 @@ namespace SageOM
             // Invoice number and reference are truncated to 17 characters before being set on the
             // encoder and the lines. For example, a 20-character reference keeps only its first 17
             // characters.
-            var invoiceNumber = GetOmFieldValue(accountEntry.Information, "OMFIELD_INVOICENUMBER", requestId, 17);
-            var reference = GetOmFieldValue(accountEntry.Information, "OMFIELD_REFERENCE", requestId, 17);
+            var invoiceNumber = GetOmFieldValue(accountEntry.Information, SageConst.OmField_InvoiceNumber, requestId, SageConst.FieldInvoiceNumMaxLength);
+            var reference = GetOmFieldValue(accountEntry.Information, SageConst.OmField_Reference, requestId, SageConst.FieldRefMaxLength);
 
             Tuple<IBOCompteG3, IBOTiers3> tiersContrepartie = null;
 
             // The invoice date is used as the encoder date and as the base for due dates computed
             // from payment terms.
-            DateTime invoiceDate = GatewayUtility.ParseToDate(GetOmFieldValue(accountEntry.Information, "OMFIELD_INVOICEDATE", requestId), requestId, "OMFIELD_INVOICEDATE");
+            DateTime invoiceDate = GatewayUtility.ParseToDate(GetOmFieldValue(accountEntry.Information, SageConst.OmField_InvoiceDate, requestId), requestId, SageConst.OmField_InvoiceDate);
 
             //Generate piecenumber
             string pieceNumber = GeneratePieceNumber(ledger, accountEntry, invoiceDate, requestId);
@@ -531,7 +510,7 @@ namespace SageOM
             var companyDevise = GetCompanyDevise(baseCompta);
 
             //Get Invoice Devise
-            var invoiceDevise = GetInvoiceDevise(GetOmFieldValue(accountEntry.Information, "OMFIELD_CURRENCY", requestId), baseCompta);
+            var invoiceDevise = GetInvoiceDevise(GetOmFieldValue(accountEntry.Information, SageConst.OmField_Currency, requestId), baseCompta);
 
             //Build Encoder
             var encoder = BuildProcessEncoder(invoiceDevise, ledger, pieceNumber, invoiceNumber, invoiceDate, companyDevise, reference, baseCompta);
@@ -615,7 +594,7 @@ namespace SageOM
             {
                 // The media value is read from entry-level information, so every output line of
                 // the entry gets the same attachment.
-                var media = GetOmFieldValue(pAccountEntry.Information, "OMFIELD_MEDIA", requestId);
+                var media = GetOmFieldValue(pAccountEntry.Information, SageConst.OmField_Media, requestId);
                 if (!string.IsNullOrEmpty(media))
                 {
                     LogManager.Debug(string.Format("[{0}] - ProcessEncoder Document {1} line {2} add media= {3}", requestId, pAccountEntry.Id, i + 1, media), typeof(SageOM));
@@ -647,17 +626,17 @@ namespace SageOM
                     }
                 }
 
-                var regularizationBeginDate = GetOmFieldValue(line.Information, "OMFIELD_REGULARIZATION_STARTDATE", requestId);
-                var regularizationEndDate = GetOmFieldValue(line.Information, "OMFIELD_REGULARIZATION_ENDDATE", requestId);
+                var regularizationBeginDate = GetOmFieldValue(line.Information, SageConst.OmField_Regularization_StartDate, requestId);
+                var regularizationEndDate = GetOmFieldValue(line.Information, SageConst.OmField_Regularization_EndDate, requestId);
 
                 // Regularization dates are applied only when both start and end are present. One
                 // date on its own is ignored.
                 if (!string.IsNullOrEmpty(regularizationBeginDate) && !string.IsNullOrEmpty(regularizationEndDate))
                 {
-                    oEcriture.RegistreRevision.DateDebut = GatewayUtility.ParseToDate(regularizationBeginDate, requestId, "OMFIELD_REGULARIZATION_STARTDATE");
+                    oEcriture.RegistreRevision.DateDebut = GatewayUtility.ParseToDate(regularizationBeginDate, requestId, SageConst.OmField_Regularization_StartDate);
                     LogManager.Info(string.Format("[{0}] - ProcessEncoder AccountEntryId {1} line {2} - DateDebut = {3}", requestId, pAccountEntry.Id, i + 1, oEcriture.RegistreRevision.DateDebut), typeof(SageOM));
 
-                    oEcriture.RegistreRevision.DateFin = GatewayUtility.ParseToDate(regularizationEndDate, requestId, "OMFIELD_REGULARIZATION_ENDDATE");
+                    oEcriture.RegistreRevision.DateFin = GatewayUtility.ParseToDate(regularizationEndDate, requestId, SageConst.OmField_Regularization_EndDate);
                     LogManager.Info(string.Format("[{0}] - ProcessEncoder AccountEntryId {1} line {2} - DateFin = {3}", requestId, pAccountEntry.Id, i + 1, oEcriture.RegistreRevision.DateFin), typeof(SageOM));
                 }
 
@@ -707,40 +686,40 @@ namespace SageOM
         {
 
             //Create Encoder to process
-            IPMEncoder encoders = (IPMEncoder)baseCompta.CreateProcess_Encoder();
+            IPMEncoder encoder = baseCompta.CreateProcess_Encoder();
 
-            encoders.Date = invoiceDate;
-            encoders.Journal = ledger;
+            encoder.Date = invoiceDate;
+            encoder.Journal = ledger;
             // Automatic analytic lines are enabled here. CreateAnalytical removes them per plan
             // when explicit sections are supplied.
-            encoders.bAnalytiqueAuto = true;
+            encoder.bAnalytiqueAuto = true;
             // Automatic multiple due dates are disabled because due dates are set explicitly from
             // the third party's payment terms or OMFIELD_DUEDATE.
-            encoders.bMultiEcheanceAuto = false;
+            encoder.bMultiEcheanceAuto = false;
 
             // Devise is only set for a foreign-currency invoice. A null encoder Devise is what
             // every later conversion check treats as "company currency".
             if (pInvoiceDevise != null && companyDevise != null && companyDevise != pInvoiceDevise)
             {
-                encoders.Devise = pInvoiceDevise;
+                encoder.Devise = pInvoiceDevise;
             }
 
             if (!string.IsNullOrWhiteSpace(pInvoiceNumber))
             {
-                encoders.EC_RefPiece = pInvoiceNumber;
+                encoder.EC_RefPiece = pInvoiceNumber;
             }
 
             if (!string.IsNullOrEmpty(pReference))
             {
-                encoders.EC_Reference = pReference;
+                encoder.EC_Reference = pReference;
             }
 
             if (!string.IsNullOrEmpty(pieceNumber))
             {
-                encoders.EC_Piece = pieceNumber;
+                encoder.EC_Piece = pieceNumber;
             }
 
-            return encoders;
+            return encoder;
         }
 
         /// <summary>
@@ -751,11 +730,11 @@ namespace SageOM
         {
             if (!string.IsNullOrEmpty(pInvoiceDevise))
             {
-                foreach (IBPDevise2 devise2 in baseCompta.FactoryDevise.List)
+                foreach (IBPDevise2 devise in baseCompta.FactoryDevise.List)
                 {
-                    if (devise2.D_CodeISO.Equals(pInvoiceDevise))
+                    if (devise.D_CodeISO.Equals(pInvoiceDevise))
                     {
-                        return devise2;
+                        return devise;
                     }
                 }
             }
@@ -827,7 +806,7 @@ namespace SageOM
 
                 foreach (IBOTiersReglement3 oTiersReglement in oTiers.FactoryTiersReglement.List)
                 {
-                    IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create() as IBOEcriture3;
+                    IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create();
                     oEcritureIn.Tiers = oTiers;
                     oEcritureIn.CompteG = oAccount;
 
@@ -887,12 +866,12 @@ namespace SageOM
             {
                 if (!pLine.Amount.Value.IsApproximately(0))
                 {
-                    IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create() as IBOEcriture3;
+                    IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create();
                     oEcritureIn.EC_Montant = pLine.Amount.Value;
                     oEcritureIn.Tiers = oTiers;
                     oEcritureIn.CompteG = oAccount;
                     oEcritureIn.Reglement = GetPayMode(pLine, baseCompta, requestId);
-                    oEcritureIn.EC_Echeance = GatewayUtility.ParseToDate(GetOmFieldValue(pEntry.Information, "OMFIELD_DUEDATE", requestId), requestId, "OMFIELD_DUEDATE");
+                    oEcritureIn.EC_Echeance = GatewayUtility.ParseToDate(GetOmFieldValue(pEntry.Information, SageConst.OmField_DueDate, requestId), requestId, SageConst.OmField_DueDate);
 
                     ExportAccountEntryLine(encoder, oEcritureIn, pEntry, pLine, companyDevise, isLastLine, baseCompta, tiersContrepartie, requestId);
 
@@ -949,7 +928,7 @@ namespace SageOM
         private static IBIObjectID CreateVATAccount(LineAccountEntry line, IBSCPTAApplication3 baseCompta, string requestId)
         {
             LogManager.Info(string.Format("[{0}] - Create VAT account {1}", requestId, line.AccountNumber), typeof(SageOM));
-            IBOTaxe3 oVAT = (IBOTaxe3)baseCompta.FactoryTaxe.Create() as IBOTaxe3;
+            IBOTaxe3 oVAT = (IBOTaxe3)baseCompta.FactoryTaxe.Create();
             // A tax record needs a general account, so the account is created first when it does
             // not exist.
             if (!baseCompta.FactoryCompteG.ExistNumero(line.AccountNumber))
@@ -983,14 +962,14 @@ namespace SageOM
                     accountNumber = baseAccountNumber + "_" + i;
                 }
 
-                int lenght = accountNumber.Length < 5 ? accountNumber.Length : 5;
-                int start = accountNumber.Length - 5;
+                int length = accountNumber.Length < SageConst.VatCodeMaxLength ? accountNumber.Length : SageConst.VatCodeMaxLength;
+                int start = accountNumber.Length - SageConst.VatCodeMaxLength;
                 if (start < 0)
                 {
                     start = 0;
                 }
 
-                var codeTVA = accountNumber.Substring(start, lenght);
+                var codeTVA = accountNumber.Substring(start, length);
                 if (!CheckIfVATCodeExist(codeTVA, baseCompta))
                 {
                     return codeTVA;
@@ -1011,7 +990,7 @@ namespace SageOM
         {
             LogManager.Info(string.Format("[{0}] - Create simple account {1}", requestId, line.AccountNumber), typeof(SageOM));
 
-            IBOCompteG3 oAccount = (IBOCompteG3)baseCompta.FactoryCompteG.Create() as IBOCompteG3;
+            IBOCompteG3 oAccount = (IBOCompteG3)baseCompta.FactoryCompteG.Create();
             oAccount.CG_Num = line.AccountNumber;
             oAccount.CG_Intitule = line.LabelLine;
             oAccount.Write();
@@ -1022,7 +1001,7 @@ namespace SageOM
         private static IBIObjectID CreateClientAccount(LineAccountEntry line, IBSCPTAApplication3 baseCompta, string requestId)
         {
             LogManager.Info(string.Format("[{0}] - Create client account {1}", requestId, line.AccountNumber), typeof(SageOM));
-            IBOClient3 oClient = (IBOClient3)baseCompta.FactoryClient.Create() as IBOClient3;
+            IBOClient3 oClient = (IBOClient3)baseCompta.FactoryClient.Create();
             // SetDefault runs before the fields are set so the values set below are not replaced
             // by defaults.
             oClient.SetDefault();
@@ -1039,7 +1018,7 @@ namespace SageOM
         private static IBIObjectID CreateSupplierAccount(LineAccountEntry line, IBSCPTAApplication3 baseCompta, string requestId)
         {
             LogManager.Info(string.Format("[{0}] - Create supplier account {1}", requestId, line.AccountNumber), typeof(SageOM));
-            IBOFournisseur3 oSupplier = (IBOFournisseur3)baseCompta.FactoryFournisseur.Create() as IBOFournisseur3;
+            IBOFournisseur3 oSupplier = (IBOFournisseur3)baseCompta.FactoryFournisseur.Create();
             // SetDefault runs before the fields are set so the values set below are not replaced
             // by defaults.
             oSupplier.SetDefault();
@@ -1086,7 +1065,7 @@ namespace SageOM
                 ecriture.EC_Sens = EcritureSensType.EcritureSensTypeDebit;
             }
 
-            var reference = GetOmFieldValue(pEntry.Information, "OMFIELD_REFERENCE", requestId, 17);
+            var reference = GetOmFieldValue(pEntry.Information, SageConst.OmField_Reference, requestId, SageConst.FieldRefMaxLength);
             if (!string.IsNullOrEmpty(reference))
             {
                 ecriture.EC_Reference = reference;
@@ -1155,7 +1134,7 @@ namespace SageOM
 
         private static void AddCodeTaxe(IBOEcriture3 ecriture, LineAccountEntry pLine, IBSCPTAApplication3 baseCompta, string requestId)
         {
-            var taxFieldValue = GetOmFieldValue(pLine.Information, "OMFIELD_TAXE", requestId);
+            var taxFieldValue = GetOmFieldValue(pLine.Information, SageConst.OmField_Taxe, requestId);
             if (!string.IsNullOrEmpty(taxFieldValue))
             {
                 foreach (IBOTaxe3 taxe in baseCompta.FactoryTaxe.List)
@@ -1164,7 +1143,7 @@ namespace SageOM
                     // account equals the line account or the associated VAT account. Otherwise the
                     // value is matched as a tax code. The first match wins, and no match leaves
                     // Taxe unset.
-                    if (taxFieldValue == "DIRECT_LINK_ACCOUNT_TAXE")
+                    if (taxFieldValue == SageConst.DirectLinkAccountTaxe)
                     {
                         if (pLine.AccountNumber.Equals(taxe.CompteG.CG_Num) || (!string.IsNullOrEmpty(pLine.VatAccountNumberAssociated) && pLine.VatAccountNumberAssociated.Equals(taxe.CompteG.CG_Num)))
                         {
@@ -1188,22 +1167,22 @@ namespace SageOM
         {
             // Only the "VentilatedByPlan" breakdown type creates analytic lines. Any other type
             // leaves the entry with whatever the encoder produced automatically.
-            if (pAnalyticalBreakdown.Type == "VentilatedByPlan")
+            if (pAnalyticalBreakdown.Type == SageConst.VentilatedByPlan)
             {
                 foreach (VentilatedPlan ventilatedPlan in pAnalyticalBreakdown.VentilatedPlans)
                 {
                     if (ventilatedPlan.Lines != null && ventilatedPlan.Lines.Count > 0)
                     {
-                        foreach (SingleVentilatedLine series in ventilatedPlan.Lines)
+                        foreach (SingleVentilatedLine ventilatedLine in ventilatedPlan.Lines)
                         {
                             // Existing analytic lines for this plan are removed before the
                             // requested sections are added. The encoder runs with bAnalytiqueAuto
                             // enabled, so lines may already be attached to the written entry.
-                            foreach (IBOEcritureA3 current in pEcriture.FactoryEcritureA.List)
+                            foreach (IBOEcritureA3 analyticLine in pEcriture.FactoryEcritureA.List)
                             {
-                                if (current.CompteA.Analytique.A_Intitule == ventilatedPlan.Plan?.Name)
+                                if (analyticLine.CompteA.Analytique.A_Intitule == ventilatedPlan.Plan?.Name)
                                 {
-                                    current.Remove();
+                                    analyticLine.Remove();
                                 }
                             }
                         }
@@ -1228,7 +1207,7 @@ namespace SageOM
                             // zero, no section receives the remainder.
                             if (!line.AllocatedAmount.IsApproximately(0))
                             {
-                                IBOEcritureA3 ecritureA = (IBOEcritureA3)pEcriture.FactoryEcritureA.Create() as IBOEcritureA3;
+                                IBOEcritureA3 ecritureA = (IBOEcritureA3)pEcriture.FactoryEcritureA.Create();
 
                                 // The last line of the plan is assigned by reference, using the
                                 // Last() taken above. It is given the remainder even if its own
@@ -1291,13 +1270,13 @@ namespace SageOM
 
             //is the customer specified a payment mode ?
             //search payment mode ( intitule or code ) in baseCompta.FactoryReglement.List
-            var listFieldValue = GetOmFieldValue(pLine.Information, "OMFIELD_PAYMODE", requestId);
-            if (!string.IsNullOrWhiteSpace(listFieldValue))
+            var payModeFieldValue = GetOmFieldValue(pLine.Information, SageConst.OmField_PayMode, requestId);
+            if (!string.IsNullOrWhiteSpace(payModeFieldValue))
             {
                 foreach (IBPReglement3 oPayMode in baseCompta.FactoryReglement.List)
                 {
                     // The match is case-insensitive on either the label or the code.
-                    if (oPayMode.R_Intitule.Equals(listFieldValue, StringComparison.InvariantCultureIgnoreCase) || oPayMode.R_Code.Equals(listFieldValue, StringComparison.InvariantCultureIgnoreCase))
+                    if (oPayMode.R_Intitule.Equals(payModeFieldValue, StringComparison.InvariantCultureIgnoreCase) || oPayMode.R_Code.Equals(payModeFieldValue, StringComparison.InvariantCultureIgnoreCase))
                     {
                         return oPayMode;
                     }
@@ -1317,7 +1296,7 @@ namespace SageOM
             {
                 IBOCompteG3 oAccount = GetOrCreateGenericAccount(pLine, baseCompta, requestId);
 
-                IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create() as IBOEcriture3;
+                IBOEcriture3 oEcritureIn = (IBOEcriture3)encoder.FactoryEcritureIn.Create();
                 oEcritureIn.EC_Montant = pLine.Amount.Value;
                 oEcritureIn.CompteG = oAccount;
 
