@@ -23,7 +23,7 @@ namespace GatewayCommon
 
             LogManager.Debug("Begin GetBuyers", typeof(CaptureHelper));
 
-            List<BuyerCapture> buyersCapture = CaptureWsHelper.GetBuyers(serverConfig);;
+            List<BuyerCapture> buyersCapture = CaptureWsHelper.GetBuyers(serverConfig);
 
             if (buyersCapture != null)
             {
@@ -47,7 +47,7 @@ namespace GatewayCommon
 
                 if (captureResponseUnregister.Result != HttpStatusCode.OK.ToString())
                 {
-                    throw new Exception(GetExceptionMessage(captureResponseUnregister.Result.ToString()));
+                    throw new Exception(GetExceptionMessage(captureResponseUnregister.Result));
                 }
                 else
                 {

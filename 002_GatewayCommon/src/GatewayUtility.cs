@@ -94,7 +94,7 @@ namespace GatewayCommon
             }
         }
 
-        public static string EncrypytPassword(string password)
+        public static string EncryptPassword(string password)
         {
             return string.IsNullOrEmpty(password) ? password : Convert.ToBase64String(Encryption.Encrypt(password, ""));
         }
@@ -103,7 +103,7 @@ namespace GatewayCommon
         /// A value that is not an encrypted password (already decrypted in memory) comes back as
         /// it is.
         /// </summary>
-        public static string DecrypytPassword(this string password)
+        public static string DecryptPassword(this string password)
         {
             return Encryption.DecryptApiKey(password, "");
         }

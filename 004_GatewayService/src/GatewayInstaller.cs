@@ -114,9 +114,9 @@ namespace GatewayService
 
                     if (remoteFolder != null)
                     {
-                        // The stored password goes through DecrypytPassword before it is passed
+                        // The stored password goes through DecryptPassword before it is passed
                         // on.
-                        GatewayCommon.GatewayUtility.ChangeServiceAccount(remoteFolder.Domain, remoteFolder.Login, GatewayCommon.GatewayUtility.DecrypytPassword(remoteFolder.Password), "OBGatewayService");
+                        GatewayCommon.GatewayUtility.ChangeServiceAccount(remoteFolder.Domain, remoteFolder.Login, GatewayCommon.GatewayUtility.DecryptPassword(remoteFolder.Password), "OBGatewayService");
                     }
                     else
                     {

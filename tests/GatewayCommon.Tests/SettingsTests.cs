@@ -82,7 +82,7 @@ namespace GatewayCommon.Tests
             Assert.Equal("k-42", Encryption.DecryptApiKey(cipher, "<api-key-encryption-key>"));
             // An already decrypted value (as held in memory) passes through unchanged.
             Assert.Equal("k-42", Encryption.DecryptApiKey("k-42", "<api-key-encryption-key>"));
-            Assert.Equal("plain pwd", "plain pwd".DecrypytPassword());
+            Assert.Equal("plain pwd", "plain pwd".DecryptPassword());
         }
     }
 }

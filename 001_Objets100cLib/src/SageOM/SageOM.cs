@@ -608,7 +608,7 @@ namespace SageOM
                 // NBGeneratedOMLines being incremented once per written line, in the same order
                 // the encoder returns ListEcrituresOut. A source line split into several
                 // payment-term parts therefore maps to several outputs.
-                var line = pAccountEntry.GetLineFromGeneratedlineNumber(i);
+                var line = pAccountEntry.GetLineFromGeneratedLineNumber(i);
                 foreach (IBIField infoLibreField in baseCompta.FactoryEcriture.InfoLibreFields)
                 {
                     var fieldType = infoLibreField.type;
@@ -1088,7 +1088,7 @@ namespace SageOM
             // SetDefault runs after the fields above are filled and before Write.
             ecriture.SetDefault();
             ecriture.Write();
-            // This counter drives GetLineFromGeneratedlineNumber in ProcessEncoder, so it must be
+            // This counter drives GetLineFromGeneratedLineNumber in ProcessEncoder, so it must be
             // incremented once for each written line.
             pLine.NBGeneratedOMLines++;
 
@@ -1306,7 +1306,7 @@ namespace SageOM
                 {
                     LogManager.Info(string.Format("[{0}] - Export Document {1} create generic Line label : {2} account : {3} account need thirdpart informations", requestId, pEntry.Id, pLine.LabelLine, pLine.AccountNumber), typeof(SageOM));
 
-                    LineAccountEntry firstPersonalAccountLineEntry = pEntry.FirstPersonalAccountNumber();
+                    LineAccountEntry firstPersonalAccountLineEntry = pEntry.FirstPersonalAccountLine();
                     if (firstPersonalAccountLineEntry != null)
                     {
                         LogManager.Info(string.Format("[{0}] - Export Document {1} create generic Line label : {2} account : {3} account need thirdpart informations. looking for account : {4}", requestId, pEntry.Id, pLine.LabelLine, pLine.AccountNumber, firstPersonalAccountLineEntry.AccountNumber), typeof(SageOM));

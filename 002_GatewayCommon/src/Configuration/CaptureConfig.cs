@@ -71,8 +71,7 @@ namespace GatewayCommon.Configuration
 
         public void SetApiKeyAndEncryptIt(string apiKey)
         {
-            string encryptedApiKey = Convert.ToBase64String(GatewayCommon.Utility.Encryption.Encrypt(apiKey, "ENCRYPTION_KEY_PLACEHOLDER"));
-            this._apiKey = encryptedApiKey;
+            this._apiKey = Convert.ToBase64String(GatewayCommon.Utility.Encryption.Encrypt(apiKey, "ENCRYPTION_KEY_PLACEHOLDER"));
             this._apiKeyDecrypted = string.Empty;
         }
 
@@ -96,7 +95,7 @@ namespace GatewayCommon.Configuration
     public class CaptureConfig : ServerConfig
     {
         public string Id { get; set; } = System.Guid.NewGuid().ToString();
-        public string PathOM { get; set; } = "C:\\Program Files (x86)\\Common Files\\Sage\\Objets métiers\\objets100c.dll";
+        public string PathOM { get; set; } = GatewayConst.DefaultSageDLLPath;
         public bool On { get; set; } = false;
         public bool ImportSleepingAccounts { get; set; } = false;
         public bool KeepSuccessFiles { get; set; } = false;

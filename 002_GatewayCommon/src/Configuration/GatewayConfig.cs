@@ -50,7 +50,7 @@ namespace GatewayCommon.Configuration
 
         public int MaxParallelTasks { get; set; } = GatewayConst.MaxParallelTasks;
 
-        public int NbDaysKeepDocs { get; set; } = 7;
+        public int NbDaysKeepDocs { get; set; } = GatewayConst.DefaultNbDaysKeepDocs;
 
         public string UICulture { get; set; }
 
@@ -142,7 +142,7 @@ namespace GatewayCommon.Configuration
                 foreach (var portalConfig in gatewayConfig.PortalConfigs)
                 {
                     portalConfig.GetAPIKeyDecrypted = true;
-                    portalConfig.Password = GatewayUtility.DecrypytPassword(portalConfig.Password);
+                    portalConfig.Password = GatewayUtility.DecryptPassword(portalConfig.Password);
                 }
             }
 
@@ -151,7 +151,7 @@ namespace GatewayCommon.Configuration
                 foreach (var captureConfig in gatewayConfig.CaptureConfigs)
                 {
                     captureConfig.GetAPIKeyDecrypted = true;
-                    captureConfig.Password = GatewayUtility.DecrypytPassword(captureConfig.Password);
+                    captureConfig.Password = GatewayUtility.DecryptPassword(captureConfig.Password);
 
                     if (captureConfig.Folders != null)
                     {
@@ -159,7 +159,7 @@ namespace GatewayCommon.Configuration
                         {
                             if (folder.UseRemoteFolder && folder.RemoteFolderParams != null)
                             {
-                                folder.RemoteFolderParams.Password = GatewayUtility.DecrypytPassword(folder.RemoteFolderParams.Password);
+                                folder.RemoteFolderParams.Password = GatewayUtility.DecryptPassword(folder.RemoteFolderParams.Password);
                             }
                         }
                     }
@@ -168,12 +168,12 @@ namespace GatewayCommon.Configuration
 
             if (gatewayConfig.ProxyConfig != null)
             {
-                gatewayConfig.ProxyConfig.Password = GatewayUtility.DecrypytPassword(gatewayConfig.ProxyConfig.Password);
+                gatewayConfig.ProxyConfig.Password = GatewayUtility.DecryptPassword(gatewayConfig.ProxyConfig.Password);
             }
 
             if (gatewayConfig.ServiceAccount != null)
             {
-                gatewayConfig.ServiceAccount.Password = GatewayUtility.DecrypytPassword(gatewayConfig.ServiceAccount.Password);
+                gatewayConfig.ServiceAccount.Password = GatewayUtility.DecryptPassword(gatewayConfig.ServiceAccount.Password);
             }
         }
 
@@ -184,7 +184,7 @@ namespace GatewayCommon.Configuration
                 foreach (var portalConfig in PortalConfigs)
                 {
                     portalConfig.GetAPIKeyDecrypted = false;
-                    portalConfig.Password = GatewayUtility.EncrypytPassword(portalConfig.Password); 
+                    portalConfig.Password = GatewayUtility.EncryptPassword(portalConfig.Password); 
                 }
             }
 
@@ -193,7 +193,7 @@ namespace GatewayCommon.Configuration
                 foreach (var captureConfig in CaptureConfigs)
                 {
                     captureConfig.GetAPIKeyDecrypted = false;
-                    captureConfig.Password = GatewayUtility.EncrypytPassword(captureConfig.Password);
+                    captureConfig.Password = GatewayUtility.EncryptPassword(captureConfig.Password);
 
                     if (captureConfig.Folders != null)
                     {
@@ -201,7 +201,7 @@ namespace GatewayCommon.Configuration
                         {
                             if (folder.UseRemoteFolder && folder.RemoteFolderParams != null)
                             {
-                                folder.RemoteFolderParams.Password = GatewayUtility.EncrypytPassword(folder.RemoteFolderParams.Password);
+                                folder.RemoteFolderParams.Password = GatewayUtility.EncryptPassword(folder.RemoteFolderParams.Password);
                             }
                         }
                     }
@@ -210,12 +210,12 @@ namespace GatewayCommon.Configuration
 
             if (ProxyConfig != null)
             {
-                ProxyConfig.Password = GatewayUtility.EncrypytPassword(ProxyConfig.Password);
+                ProxyConfig.Password = GatewayUtility.EncryptPassword(ProxyConfig.Password);
             }
 
             if (ServiceAccount != null)
             {
-                ServiceAccount.Password = GatewayUtility.EncrypytPassword(ServiceAccount.Password);
+                ServiceAccount.Password = GatewayUtility.EncryptPassword(ServiceAccount.Password);
             }
         }
 

@@ -1,3 +1,4 @@
+using GatewayCommon.Utility;
 using System;
 
 namespace GatewayCommon.Configuration
@@ -22,7 +23,7 @@ namespace GatewayCommon.Configuration
 
         public ProxyConfig()
         {
-            Type = 0;
+            Type = (int)GatewayEnum.ProxyType.None;
             Address = string.Empty;
             Authentification = false;
             Login = string.Empty;

@@ -48,7 +48,7 @@ namespace GatewayCommon.Data
                         cmd.ExecuteNonQuery();
                     }
                     myConnection.Close();
-                    LogManager.Info(string.Format($"DataBase created successfully."), typeof(DbAccess));
+                    LogManager.Info("DataBase created successfully.", typeof(DbAccess));
                 }
             }
             catch(Exception ex)
@@ -61,7 +61,7 @@ namespace GatewayCommon.Data
         /// Inserts one history row, then one DocumentBuyer row per buyer name. Failures are logged
         /// and swallowed, so the caller never learns that a row is missing.
         /// </summary>
-        public void HistoricItemInsertion(string config, int status, string docPath, List<string> buyersNames, string date, string error , string checksum)
+        public void HistoricItemInsertion(string configurationId, int status, string docPath, List<string> buyersNames, string date, string error , string checksum)
         {
             try
             {
@@ -79,7 +79,7 @@ namespace GatewayCommon.Data
                     using (SQLiteCommand cmd = myConnection.CreateCommand())
                     {
                         cmd.CommandText = HISTORIC_INSERT_ITEM;
-                        cmd.Parameters.AddWithValue("@config", config);
+                        cmd.Parameters.AddWithValue("@config", configurationId);
                         cmd.Parameters.AddWithValue("@status", status);
                         cmd.Parameters.AddWithValue("@docPath", docPath);
                         cmd.Parameters.AddWithValue("@date", date);
@@ -91,9 +91,9 @@ namespace GatewayCommon.Data
                     }
 
                     // Get the last inserted historic id from the Historic table
-                    using (SQLiteCommand cmd2 = new SQLiteCommand("SELECT last_insert_rowid();", myConnection))
+                    using (SQLiteCommand lastRowIdCommand = new SQLiteCommand("SELECT last_insert_rowid();", myConnection))
                     {
-                        lastInsertedId = (long)cmd2.ExecuteScalar();
+                        lastInsertedId = (long)lastRowIdCommand.ExecuteScalar();
                     }
                     LogManager.Debug($"last inserted line nb: {lastInsertedId}", typeof(DbAccess));
 
@@ -140,7 +140,7 @@ namespace GatewayCommon.Data
         {
             int offset = (numCurrPage - 1) * nbItemsForPage;
             string condition = string.Empty;
-            List<Historic> Queue = new List<Historic>();
+            List<Historic> historicItems = new List<Historic>();
             try
             {
                 LogManager.Debug($"Begin GetHistoryItems.", typeof(DbAccess));
@@ -148,7 +148,7 @@ namespace GatewayCommon.Data
                                                            " , datetime(H.Date) AS DateConverted FROM Historic H " +
                                                                "INNER JOIN DocumentBuyer DB ON H.HistoricId = DB.HistoricId");
 
-                // The buyer-name condition is left out of WHERE (isTrue = false) so that
+                // The buyer-name condition is left out of WHERE (includeBuyerName = false) so that
                 // group_concat still lists every buyer of a matching document; it is applied below
                 // in HAVING instead.
                 if (filter != null && !filter.IsNullFilterObject())
@@ -195,11 +195,11 @@ namespace GatewayCommon.Data
                                         Checksum = reader["Checksum"].ToString(),
                                         CaptureBuyers = reader["BuyerNames"].ToString()
                                     };
-                                    Queue.Add(historic);
+                                    historicItems.Add(historic);
                                 }
                             }
 
-                            LogManager.Debug($"Total Nb Items: {Queue.Count}", typeof(DbAccess));
+                            LogManager.Debug($"Total Nb Items: {historicItems.Count}", typeof(DbAccess));
                             connection.Close();
                         }
                     }
@@ -219,7 +219,7 @@ namespace GatewayCommon.Data
                 throw;
             }
 
-            return Queue;
+            return historicItems;
         }
 
         /// <summary>
@@ -267,11 +267,11 @@ namespace GatewayCommon.Data
         /// is matched exactly. Values are inlined with quotes doubled instead of being passed as
         /// parameters.
         /// </summary>
-        public string BuildConditionString(FilterObject filter, bool isTrue)
+        public string BuildConditionString(FilterObject filter, bool includeBuyerName)
         {
             List<string> conditionList = new List<string>();
 
-            if (filter.Status == 2)
+            if (filter.Status == GatewayConst.StatusAllValue)
             {
                 // Status is always added, so the result always starts with " WHERE " and the empty
                 // return below is never reached.
@@ -295,7 +295,7 @@ namespace GatewayCommon.Data
 
                 // Pass true only when DB rows are not grouped afterwards, as in the page count.
                 // With false the caller must filter buyer names itself.
-                if (isTrue && !string.IsNullOrEmpty(filter.CaptureBuyerName))
+                if (includeBuyerName && !string.IsNullOrEmpty(filter.CaptureBuyerName))
             {
                 conditionList.Add($"DB.BuyerName LIKE '%{EscapeSqlValue(filter.CaptureBuyerName)}%'");
             }
@@ -330,7 +330,7 @@ namespace GatewayCommon.Data
         /// </summary>
         public List<Historic> GetHistoricItemsWithErrorAndChecksum(string checksum)
         {
-            List<Historic> Queue = new List<Historic>();
+            List<Historic> historicItems = new List<Historic>();
             Historic historic = new Historic();
             
             try
@@ -368,7 +368,7 @@ namespace GatewayCommon.Data
                                         CaptureBuyers  = reader["BuyerNames"].ToString(),
                                     };
 
-                                    Queue.Add(historic);
+                                    historicItems.Add(historic);
                                     
                                 }
                             }
@@ -382,7 +382,7 @@ namespace GatewayCommon.Data
                 LogManager.Error($"Error when Getting Historic Items With checksum: {checksum}", typeof(DbAccess), ex);
                 throw;
             }
-            return Queue;
+            return historicItems;
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace GatewayCommon.Data
                 LogManager.Debug("Begin GetNumberOfPages()", typeof(DbAccess));
 
                 // The count has no GROUP BY, so the buyer-name condition goes straight into WHERE
-                // (isTrue = true); this keeps the page count in line with the HAVING used by
+                // (includeBuyerName = true); this keeps the page count in line with the HAVING used by
                 // GetHistoryItems.
                 StringBuilder sqlQuery = new StringBuilder("SELECT count(distinct h.historicid) FROM Historic H INNER JOIN " +
                                                            "DocumentBuyer DB ON H.HistoricId = DB.HistoricId");

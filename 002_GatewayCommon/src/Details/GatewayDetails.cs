@@ -38,10 +38,10 @@ namespace GatewayCommon.Details
                 {
                     case GatewayEnum.ServerType.Portal:
                         // Each instance is read from disk again on every call, for the id asked.
-                        GatewayDetails.portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"));
+                        GatewayDetails.portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + GatewayConst.jsonExtension));
                         return GatewayDetails.portalInstance;
                     case GatewayEnum.ServerType.Capture:
-                        GatewayDetails.captureInstance = Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json"));
+                        GatewayDetails.captureInstance = Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + GatewayConst.jsonExtension));
                         return GatewayDetails.captureInstance;
                 }
             return null;
@@ -68,7 +68,7 @@ namespace GatewayCommon.Details
                             //remove the possibles details's files that not in configfiles any more
                             if (!GatewayConfig.GatewayConfigInstance.CaptureConfigs.Where(x => x.Id == Path.GetFileNameWithoutExtension(fileDetailPath)).Any())
                             {
-                                GatewayUtility.DeleteFile(Path.Combine(GatewayConst.CaptureDetailsFolder, Path.GetFileNameWithoutExtension(fileDetailPath) + ".json"));
+                                GatewayUtility.DeleteFile(Path.Combine(GatewayConst.CaptureDetailsFolder, Path.GetFileNameWithoutExtension(fileDetailPath) + GatewayConst.jsonExtension));
                             }
                         }
 
@@ -101,7 +101,7 @@ namespace GatewayCommon.Details
                             //remove the possibles details's files that not in configfiles any more
                             if (!GatewayConfig.GatewayConfigInstance.PortalConfigs.Where(x => x.Id == Path.GetFileNameWithoutExtension(fileDetailPath)).Any())
                             {
-                                GatewayUtility.DeleteFile(Path.Combine(GatewayConst.PortalDetailsFolder, Path.GetFileNameWithoutExtension(fileDetailPath) + ".json"));
+                                GatewayUtility.DeleteFile(Path.Combine(GatewayConst.PortalDetailsFolder, Path.GetFileNameWithoutExtension(fileDetailPath) + GatewayConst.jsonExtension));
                             }
                         }
 
@@ -132,12 +132,12 @@ namespace GatewayCommon.Details
 
         public GatewayDetails GetCaptureDetails(string idConfig)
         {
-            return Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json"));
+            return Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + GatewayConst.jsonExtension));
         }
 
         public GatewayDetails GetPortalDetails(string idConfig)
         {
-            return Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"));
+            return Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + GatewayConst.jsonExtension));
         }
 
         /// <summary>
@@ -155,19 +155,19 @@ namespace GatewayCommon.Details
                     {
                         // FileShare.ReadWrite allows reading while another process may be writing
                         // the same file.
-                        using (var steam = new FileStream(jsonFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                        using (var stream = new FileStream(jsonFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
-                            using (var streamReader = new StreamReader(steam))
+                            using (var streamReader = new StreamReader(stream))
                             {
                                 string content = streamReader.ReadToEnd();
                                 // Content without the trailing "#EOF" is treated as a partial
                                 // write and read again, up to 100 attempts, with no delay between
                                 // them.
-                                if (content.EndsWith("#EOF"))
+                                if (content.EndsWith(GatewayConst.EndOfFile))
                                 {
                                     // Only the last marker is removed, so the JSON body is left as
                                     // written.
-                                    content = content.Remove(content.LastIndexOf("#EOF"), "#EOF".Length);
+                                    content = content.Remove(content.LastIndexOf(GatewayConst.EndOfFile), GatewayConst.EndOfFile.Length);
                                     if (nbtries > 1)
                                     {
                                         LogManager.Debug($"GetDetails success from : {nbtries} Try", typeof(GatewayDetails));
@@ -178,7 +178,7 @@ namespace GatewayCommon.Details
                         }
 
                         nbtries++;
-                    } while (nbtries <= 100);
+                    } while (nbtries <= GatewayConst.MaxTryTimesReadFile);
                 }
             }
             catch (Exception ex)
@@ -200,10 +200,10 @@ namespace GatewayCommon.Details
                 switch (serverType)
                 {
                     case GatewayEnum.ServerType.Portal:
-                        portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"));
+                        portalInstance = Load(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + GatewayConst.jsonExtension));
                         break;
                     default:
-                        captureInstance = Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json"));
+                        captureInstance = Load(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + GatewayConst.jsonExtension));
                         break;
                 }
         }
@@ -215,7 +215,7 @@ namespace GatewayCommon.Details
                 string serialized = JsonConvert.SerializeObject(this);
                 // The marker is what Load waits for to tell a complete file from one still being
                 // written.
-                serialized += "#EOF";
+                serialized += GatewayConst.EndOfFile;
 
                 bool isSuccess = false;
                 int nbtries = 1;
@@ -237,11 +237,11 @@ namespace GatewayCommon.Details
                         if (idConfig != null)
                             if (serverType == GatewayEnum.ServerType.Portal)
                             {
-                                File.WriteAllText(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json"), serialized);
+                                File.WriteAllText(Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + GatewayConst.jsonExtension), serialized);
                             }
                             else
                             {
-                                File.WriteAllText(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json"), serialized);
+                                File.WriteAllText(Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + GatewayConst.jsonExtension), serialized);
                             }
                         isSuccess = true;
                         if (nbtries > 1)
@@ -271,11 +271,11 @@ namespace GatewayCommon.Details
         /// Appends a message and then drops the oldest ones from the front until the count is
         /// within MaxGatewayMessages. Nothing is saved here; Save must be called to persist.
         /// </summary>
-        public void AddGatewayMessage(GatewayMessage bTCMessage)
+        public void AddGatewayMessage(GatewayMessage message)
         {
             try
             {
-                GatewayMessages.Add(bTCMessage);
+                GatewayMessages.Add(message);
 
                 //clear oldest messages when the maximum capacity is reached
                 while (this.GatewayMessages.Count > GatewayConfig.GatewayConfigInstance.MaxGatewayMessages)

@@ -62,6 +62,6 @@ namespace GatewayCommon.Helper
     /// </summary>
     public class OBSage100CException : Exception
     {
-        public OBSage100CException(string _errorMessage) : base(_errorMessage) { }
+        public OBSage100CException(string errorMessage) : base(errorMessage) { }
     }
 }

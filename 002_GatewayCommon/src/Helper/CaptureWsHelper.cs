@@ -26,7 +26,7 @@ namespace GatewayCommon.Helper
                 try
                 {
                     // Set request URI
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     uri += "/ws/document/send/gateway";
 
                     // Set authorization header
@@ -79,7 +79,7 @@ namespace GatewayCommon.Helper
                 try
                 {
                     // Set request URI
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     // e.g. sourceProduct "abc" posts to /ws/document/send/abc.
                     uri += "/ws/document/send/" + sourceProduct;
 
@@ -132,7 +132,7 @@ namespace GatewayCommon.Helper
                     }
 
                     // Set request URI
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     uri += "/ws/user/tokenAuthentication";
 
                     // Set authorization header
@@ -183,7 +183,7 @@ namespace GatewayCommon.Helper
                     }
 
                     // Set request URI
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     uri += "/ws/buyer/list/userLimited";
 
                     // Set authorization header
@@ -218,7 +218,7 @@ namespace GatewayCommon.Helper
                 try
                 {
                     // Set request URI
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     string name = string.Format("OBGateway{0}", Guid.NewGuid());
                     uri += string.Format("/ws/apikey/{0}/{1}", name, GatewayConst.ApiKeyExpirationDate);
 
@@ -252,7 +252,7 @@ namespace GatewayCommon.Helper
             {
                 try
                 {
-                    string uri = (captureConfig.UseSSL ? "https" : "http") + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
+                    string uri = (captureConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp) + "://" + captureConfig?.Address + ":" + captureConfig?.Port;
                     uri += "/ws/capture/serverInformation";
 
                     // Set authorization header
@@ -267,8 +267,7 @@ namespace GatewayCommon.Helper
                     }
 
                     // Create request
-                    string version = JsonConvert.DeserializeObject<Models.Capture.Version>(client.GetAsync(uri).Result.Content.ReadAsStringAsync().Result).version;
-                    return version;
+                    return JsonConvert.DeserializeObject<Models.Capture.Version>(client.GetAsync(uri).Result.Content.ReadAsStringAsync().Result).version;
                 }
                 catch (Exception)
                 {

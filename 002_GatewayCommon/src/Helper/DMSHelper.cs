@@ -26,9 +26,9 @@ namespace GatewayCommon.Helper
         /// These three strings are the case labels in GetExceptionMessage. Each catch passes the
         /// tag that matches its own exception type so that the cast in the switch succeeds.
         /// </summary>
-        private const string Exception = "Exception";
-        private const string WebException = "WebException";
-        private const string ObException = "ObException";
+        private const string ExceptionTag = "Exception";
+        private const string WebExceptionTag = "WebException";
+        private const string ObExceptionTag = "ObException";
 
         /// <summary>
         /// Description that marks the gateway's own API key. GetApiKey reuses the first key with
@@ -80,17 +80,17 @@ namespace GatewayCommon.Helper
             catch (ObException ex)
             {
                 LogManager.Error("Error GetPortalToken", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, ObException));
+                throw new Exception(GetExceptionMessage(ex, ObExceptionTag));
             }
             catch (WebException ex)
             {
                 LogManager.Error("Error GetPortalToken", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, WebException));
+                throw new Exception(GetExceptionMessage(ex, WebExceptionTag));
             }
             catch (Exception ex)
             {
                 LogManager.Error("Error GetPortalToken", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, Exception));
+                throw new Exception(GetExceptionMessage(ex, ExceptionTag));
             }
             finally
             {
@@ -116,7 +116,7 @@ namespace GatewayCommon.Helper
         /// keepAlive always comes back false. A null config gives a null proxy, meaning no proxy.
         /// Type None also returns null, but skips the closing debug log. An unknown type throws.
         /// </summary>
-        public static WebProxy CreatProxy(ProxyConfig proxyConfig, out bool keepAlive)
+        public static WebProxy CreateProxy(ProxyConfig proxyConfig, out bool keepAlive)
         {
             LogManager.Debug("Start create proxy ", typeof(DMSHelper), null);
             WebProxy proxy = null;
@@ -159,7 +159,7 @@ namespace GatewayCommon.Helper
         {
             LogManager.Debug("Create ObWsRequest ", typeof(DMSHelper), null);
             bool keepAlive = false;
-            System.Net.WebProxy proxy = CreatProxy(proxyConfig, out keepAlive);
+            System.Net.WebProxy proxy = CreateProxy(proxyConfig, out keepAlive);
 
             GPSInfos gpsInfos = null;
             try
@@ -183,7 +183,7 @@ namespace GatewayCommon.Helper
         {
             LogManager.Debug("Create ObWsRequest ", typeof(DMSHelper), null);
             bool keepAlive = false;
-            System.Net.WebProxy proxy = CreatProxy(proxyConfig, out keepAlive);
+            System.Net.WebProxy proxy = CreateProxy(proxyConfig, out keepAlive);
 
             GPSInfos gpsInfos = null;
             try
@@ -233,17 +233,17 @@ namespace GatewayCommon.Helper
             catch (ObException ex)
             {
                 LogManager.Error("Error GetApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, ObException));
+                throw new Exception(GetExceptionMessage(ex, ObExceptionTag));
             }
             catch (WebException ex)
             {
                 LogManager.Error("Error GetApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, WebException));
+                throw new Exception(GetExceptionMessage(ex, WebExceptionTag));
             }
             catch (Exception ex)
             {
                 LogManager.Error("Error GetApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, Exception));
+                throw new Exception(GetExceptionMessage(ex, ExceptionTag));
             }
             finally
             {
@@ -282,17 +282,17 @@ namespace GatewayCommon.Helper
             catch (ObException ex)
             {
                 LogManager.Error("Error ValidateApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, ObException));
+                throw new Exception(GetExceptionMessage(ex, ObExceptionTag));
             }
             catch (WebException ex)
             {
                 LogManager.Error("Error ValidateApiKey", typeof(DMSHelper), ex);
-                throw new Exception(GetExceptionMessage(ex, WebException));
+                throw new Exception(GetExceptionMessage(ex, WebExceptionTag));
             }
             catch (Exception ex)
             {
                 LogManager.Error("Error ValidateApiKey", typeof(DMSHelper), ex);
-                throw new Exception(ex.Message == Resource.Gateway_NoApiKeyFound ? ex.Message : GetExceptionMessage(ex, Exception));
+                throw new Exception(ex.Message == Resource.Gateway_NoApiKeyFound ? ex.Message : GetExceptionMessage(ex, ExceptionTag));
             }
             finally
             {
@@ -317,7 +317,7 @@ namespace GatewayCommon.Helper
             {
                 switch (exceptionType)
                 {
-                    case WebException:
+                    case WebExceptionTag:
                         WebExceptionStatus status = ((WebException)ex).Status;
                         result = status.ToString();
                         // Timeout, connection failures and name resolution get dedicated messages.
@@ -339,7 +339,7 @@ namespace GatewayCommon.Helper
                                 result = Resource.Gateway_DmsHelper_Error_DefaultError;
                         }
                         break;
-                    case ObException:
+                    case ObExceptionTag:
                         return GetOBExceptionMessage(((ObException)ex).code);
                     default:
                         return result;

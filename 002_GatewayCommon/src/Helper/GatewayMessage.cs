@@ -17,9 +17,9 @@ namespace GatewayCommon.Helper
             {
                 if (!string.IsNullOrEmpty(Address))
                 {
-                    return $"{DateMessage.ToString("yyyy-MM-dd HH:mm:ss")}  [{Address}]  {Message}";
+                    return $"{DateMessage.ToString(GatewayConst.DateFormat)}  [{Address}]  {Message}";
                 }
-                return $"{DateMessage.ToString("yyyy-MM-dd HH:mm:ss")}  {Message}";
+                return $"{DateMessage.ToString(GatewayConst.DateFormat)}  {Message}";
             }
         }
 
@@ -38,7 +38,7 @@ namespace GatewayCommon.Helper
         public GatewayMessage()
         {
             Message = string.Empty;
-            Color = "Black";
+            Color = GatewayConst.DefaultColor;
         }
         public GatewayMessage(string message, string color)
         {
@@ -50,7 +50,7 @@ namespace GatewayCommon.Helper
         {
             DateMessage = DateTime.Now;
             Message = message;
-            Color = "Black";
+            Color = GatewayConst.DefaultColor;
         }
 
         public object Clone() => this.MemberwiseClone();

@@ -27,40 +27,40 @@ namespace GatewayCommon.Helper
             // Frame 1 is the method that called this one. Routing calls through another helper
             // would put that helper's name in the log.
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
-            string className = type.FullName + "." + methodInfo.Name;
-            log.Debug(logMessage + "\t[" + className + "]", ex);
+            string callerName = type.FullName + "." + methodInfo.Name;
+            log.Debug(logMessage + "\t[" + callerName + "]", ex);
         }
 
         public static void Info(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
-            string className = type.FullName + "." + methodInfo.Name;
-            log.Info(logMessage + "\t[" + className + "]", ex);
+            string callerName = type.FullName + "." + methodInfo.Name;
+            log.Info(logMessage + "\t[" + callerName + "]", ex);
         }
 
         public static void Error(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
-            string className = type.FullName + "." + methodInfo.Name;
-            log.Error(logMessage + "\t[" + className + "]", ex);
+            string callerName = type.FullName + "." + methodInfo.Name;
+            log.Error(logMessage + "\t[" + callerName + "]", ex);
         }
 
         public static void Fatal(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
-            string className = type.FullName + "." + methodInfo.Name;
-            log.Fatal(logMessage + "\t[" + className + "]", ex);
+            string callerName = type.FullName + "." + methodInfo.Name;
+            log.Fatal(logMessage + "\t[" + callerName + "]", ex);
         }
 
         public static void Warn(string logMessage, Type type, Exception ex = null)
         {
             ILog log = log4net.LogManager.GetLogger(type);
             System.Reflection.MethodBase methodInfo = new StackTrace().GetFrame(1).GetMethod();
-            string className = type.FullName + "." + methodInfo.Name;
-            log.Warn(logMessage + "\t[" + className + "]", ex);
+            string callerName = type.FullName + "." + methodInfo.Name;
+            log.Warn(logMessage + "\t[" + callerName + "]", ex);
         }
 
         /// <summary>
@@ -69,12 +69,12 @@ namespace GatewayCommon.Helper
         /// </summary>
         private static string GetLogDirectoryFromLog4Net()
         {
-            foreach (log4net.Appender.IAppender a in log4net.LogManager.GetRepository(Assembly.GetEntryAssembly() ?? typeof(LogManager).Assembly).GetAppenders())
-                if (a is log4net.Appender.FileAppender)
+            foreach (log4net.Appender.IAppender appender in log4net.LogManager.GetRepository(Assembly.GetEntryAssembly() ?? typeof(LogManager).Assembly).GetAppenders())
+                if (appender is log4net.Appender.FileAppender)
                 {
-                    string fileAppender = (a as log4net.Appender.FileAppender).File;
-                    if (!String.IsNullOrEmpty(fileAppender))
-                        return System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(fileAppender));
+                    string logFile = (appender as log4net.Appender.FileAppender).File;
+                    if (!String.IsNullOrEmpty(logFile))
+                        return System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(logFile));
                 }
 
             return null;
@@ -96,12 +96,11 @@ namespace GatewayCommon.Helper
                 // first day of the current month. Files still being written this month are never
                 // touched. The rest are grouped by year and month of last write.
                 var query = from file in Directory.GetFiles(logDirectory, "*.log*")
-                            let fileName = file
                             let lastWrite = File.GetLastWriteTime(file)
                             where lastWrite < new DateTime(now.Year, now.Month, 1)
                             select new
                             {
-                                FilePath = fileName,
+                                FilePath = file,
                                 LastWrite = lastWrite
                             }
                             into x

@@ -19,10 +19,9 @@ namespace GatewayCommon.Resources
 
 		public override string GetString(string name, CultureInfo resourceCulture)
 		{
-            string str = base.GetString(name, resourceCulture);
             // The product name is read on each lookup, so a configuration change affects texts
             // fetched afterwards.
-            return Customisation(str, GatewayConfig.GatewayConfigInstance.ProductName);
+            return Customisation(base.GetString(name, resourceCulture), GatewayConfig.GatewayConfigInstance.ProductName);
 		}
 
         /// <summary>

@@ -668,7 +668,7 @@ namespace GatewayUI.ViewModels
             try
             {
                 using WebClient webClient = new WebClient();
-                webClient.Proxy = DMSHelper.CreatProxy(proxyConfig,out ignoreProxy);
+                webClient.Proxy = DMSHelper.CreateProxy(proxyConfig,out ignoreProxy);
                 webClient.DownloadString(GatewayConst.ProxyValidationAdress);
             }
             catch (Exception)

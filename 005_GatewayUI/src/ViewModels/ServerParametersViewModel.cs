@@ -1805,7 +1805,7 @@ namespace GatewayUI.ViewModels
             // clear text. Protocol is not compared directly. A switch is still detected through
             // the port that the SelectedProtocol setter assigns: for a portal, http to https moves
             // Port from 8000 to 443.
-            return oldServerConfig.ConfigName != newServerConfig.ConfigName || oldServerConfig.Address != newServerConfig.Address || oldServerConfig.Login != newServerConfig.Login || oldServerConfig.Password.DecrypytPassword() != newServerConfig.Password || oldServerConfig.Port != newServerConfig.Port
+            return oldServerConfig.ConfigName != newServerConfig.ConfigName || oldServerConfig.Address != newServerConfig.Address || oldServerConfig.Login != newServerConfig.Login || oldServerConfig.Password.DecryptPassword() != newServerConfig.Password || oldServerConfig.Port != newServerConfig.Port
                 || (oldServerConfig as CaptureConfig)?.ImportSleepingAccounts != (newServerConfig as CaptureConfig)?.ImportSleepingAccounts;
         }
 

@@ -16,7 +16,7 @@ namespace GatewayCommon.Models.Gateway {
         /// null, and DocumentPath and ErrorMessage are null or whitespace.
         /// </summary>
         public bool IsNullFilterObject() {
-            return Status == 2 && ConfigurationIds == null && string.IsNullOrWhiteSpace(DocumentPath) && string.IsNullOrWhiteSpace(DocumentPath) && CaptureBuyerName == null && string.IsNullOrWhiteSpace(ErrorMessage) && AbsorptiontDate == null;
+            return Status == GatewayConst.StatusAllValue && ConfigurationIds == null && string.IsNullOrWhiteSpace(DocumentPath) && CaptureBuyerName == null && string.IsNullOrWhiteSpace(ErrorMessage) && AbsorptiontDate == null;
         }
     }
 }

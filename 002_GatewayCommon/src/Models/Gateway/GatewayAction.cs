@@ -37,7 +37,7 @@ namespace GatewayCommon.Models.Gateway
             try
             {
                 Directory.CreateDirectory(GatewayConst.GatewayAskedActionsFolder);
-                using (StreamWriter sw = File.CreateText(Path.Combine(GatewayConst.GatewayAskedActionsFolder, idConfig + ".json")))
+                using (StreamWriter sw = File.CreateText(Path.Combine(GatewayConst.GatewayAskedActionsFolder, idConfig + GatewayConst.jsonExtension)))
                 {
                     JsonSerializer serializer = new JsonSerializer();
                     serializer.Serialize(sw, this);

@@ -1,4 +1,5 @@
 using GatewayCommon.Configuration;
+using GatewayCommon.Utility;
 using System;
 using System.Linq;
 using System.Windows;
@@ -112,7 +113,7 @@ namespace GatewayCommon.Models.Gateway
             {
                 var visibility = Visibility.Collapsed;
                 // Only status 0 shows the checkbox. Every other value collapses it.
-                if (Status == 0)
+                if (Status == (int)GatewayEnum.HistoricItemStatus.Error)
                 {
                     visibility = Visibility.Visible;
                 }

@@ -24,11 +24,11 @@ namespace GatewayCommon.Models.Sage {
         /// Returns the first line with a non-empty GenericAccountNumber, or null when no line has
         /// one or LineAccountEntries is null.
         /// </summary>
-        public LineAccountEntry FirstPersonalAccountNumber() {
+        public LineAccountEntry FirstPersonalAccountLine() {
             return LineAccountEntries?.FirstOrDefault(l => string.IsNullOrEmpty(l.GenericAccountNumber) == false);
         }
 
-        public LineAccountEntry GetLineFromGeneratedlineNumber(int lineNumber) {
+        public LineAccountEntry GetLineFromGeneratedLineNumber(int lineNumber) {
             if (LineAccountEntries == null) {
                 return (null);
             }

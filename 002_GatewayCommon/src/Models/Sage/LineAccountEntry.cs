@@ -41,7 +41,7 @@ namespace GatewayCommon.Models.Sage {
         public Information[] Information { get; set; }
 
         /// <summary>
-        /// Local only, never in the JSON. AccountEntry.GetLineFromGeneratedlineNumber sums it, so
+        /// Local only, never in the JSON. AccountEntry.GetLineFromGeneratedLineNumber sums it, so
         /// set it on every line before that lookup.
         /// </summary>
         [JsonIgnore]
