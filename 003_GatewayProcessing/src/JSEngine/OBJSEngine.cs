@@ -93,8 +93,8 @@ namespace GatewayProcessing.JSEngine
 
         private static AJSE_Result toResult(JsValue value, string type)
         {
-            var obj = value.ToObject();
-            if (obj is AJSE_Result built)
+            var clrValue = value.ToObject();
+            if (clrValue is AJSE_Result built)
             {
                 built.isBuildFromScript = true;
                 return built;
@@ -102,13 +102,13 @@ namespace GatewayProcessing.JSEngine
             if (!string.IsNullOrEmpty(type))
             {
                 var resultType = typeof(AJSE_Result).Assembly.GetType(typeof(AJSE_Result).Namespace + "." + type, true);
-                return (AJSE_Result)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(obj), resultType, arraySettings);
+                return (AJSE_Result)JsonConvert.DeserializeObject(JsonConvert.SerializeObject(clrValue), resultType, arraySettings);
             }
-            if (obj is Array values)
+            if (clrValue is Array values)
             {
                 return new JSE_Result { Values = values };
             }
-            return new JSE_Result(obj == null ? null : value.IsObject() ? JsonConvert.SerializeObject(obj) : TypeConverter.ToString(value));
+            return new JSE_Result(clrValue == null ? null : value.IsObject() ? JsonConvert.SerializeObject(clrValue) : TypeConverter.ToString(value));
         }
 
         /// <summary>

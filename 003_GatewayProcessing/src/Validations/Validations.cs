@@ -37,7 +37,7 @@ namespace GatewayProcessing.Validations
             try
             {
 
-                JsonSerializerSettings settings = new JsonSerializerSettings()
+                JsonSerializerSettings baseRequestSettings = new JsonSerializerSettings()
                 {
                     TypeNameHandling = TypeNameHandling.None
                 };
@@ -49,7 +49,7 @@ namespace GatewayProcessing.Validations
                     id = idToken.ToString();
                 }
                 
-                request = JsonConvert.DeserializeObject<Request>(message.ToString(), settings);
+                request = JsonConvert.DeserializeObject<Request>(message.ToString(), baseRequestSettings);
             }
             catch (Exception ex)
             {
@@ -197,7 +197,7 @@ namespace GatewayProcessing.Validations
                     #endregion
                     break;
                 case GatewayEnum.RequestType.JScriptV2:
-                    #region JScript Request
+                    #region JScriptV2 Request
                     try
                     {
                         request = JsonConvert.DeserializeObject<JScriptV2Request>(message.ToString(), settings);
