@@ -43,10 +43,9 @@ namespace GatewayService
 
             //set up the service
             serviceInstaller.StartType = ServiceStartMode.Automatic;
-            // Must match the ServiceName set in GatewayService, and every hard-coded name in this
-            // installer.
-            serviceInstaller.ServiceName = "OBGatewayService";
-            serviceInstaller.Description = "Gateway Service";
+            // Must match the ServiceName set in GatewayService.
+            serviceInstaller.ServiceName = GatewayCommon.GatewayConst.GatewayServiceName;
+            serviceInstaller.Description = GatewayCommon.GatewayConst.ServiceDescription;
 
             Installers.Add(serviceInstaller);
             Installers.Add(processInstaller);
@@ -66,13 +65,13 @@ namespace GatewayService
         private void UninstallService()
         {
             // Runs only when this check returns a non-null result for the service name.
-            if (GatewayCommon.GatewayUtility.IsServiceInstalled("OBGatewayService") != null)
+            if (GatewayCommon.GatewayUtility.IsServiceInstalled(GatewayCommon.GatewayConst.GatewayServiceName) != null)
             {
                 var toUninstall = new ServiceInstaller();
                 toUninstall.Context = new InstallContext();
                 toUninstall.Context = Context;
 
-                toUninstall.ServiceName = "OBGatewayService";
+                toUninstall.ServiceName = GatewayCommon.GatewayConst.GatewayServiceName;
 
                 toUninstall.Uninstall(null);
             }
@@ -82,7 +81,7 @@ namespace GatewayService
         {
             // Only the first process named GatewayUI is killed. If none is running, nothing
             // happens.
-            Process.GetProcessesByName("GatewayUI").FirstOrDefault()?.Kill();
+            Process.GetProcessesByName(GatewayCommon.GatewayConst.GatewayProcessName).FirstOrDefault()?.Kill();
         }
 
         protected override void OnAfterUninstall(IDictionary savedState)
@@ -101,8 +100,8 @@ namespace GatewayService
             try
             {
                 base.OnAfterInstall(savedState);
-                GatewayCommon.GatewayUtility.InitLog4net(GatewayCommon.GatewayConst.BinFolder + "\\GatewayService.exe.config");
-                LogManager.Info(string.Format("Start on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType());
+                GatewayCommon.GatewayUtility.InitLog4net(GatewayCommon.GatewayConst.BinFolder + GatewayCommon.GatewayConst.GatewayServiceConfigFile);
+                LogManager.Info(string.Format("Start on OnAfterInstall - ServiceName : {0}", GatewayCommon.GatewayConst.GatewayServiceName), GetType());
 
                 if(System.IO.File.Exists(GatewayCommon.GatewayConst.ConfigFile))
                 {
@@ -110,17 +109,17 @@ namespace GatewayService
 
                     // The service account under CaptureConfig takes precedence over the top-level
                     // ServiceAccount. If neither exists, the account stays LocalSystem.
-                    RemoteFolderParams remoteFolder = gatewayConfig?.CaptureConfig?.ServiceAccount ?? gatewayConfig?.ServiceAccount;
+                    RemoteFolderParams serviceAccount = gatewayConfig?.CaptureConfig?.ServiceAccount ?? gatewayConfig?.ServiceAccount;
 
-                    if (remoteFolder != null)
+                    if (serviceAccount != null)
                     {
                         // The stored password goes through DecryptPassword before it is passed
                         // on.
-                        GatewayCommon.GatewayUtility.ChangeServiceAccount(remoteFolder.Domain, remoteFolder.Login, GatewayCommon.GatewayUtility.DecryptPassword(remoteFolder.Password), "OBGatewayService");
+                        GatewayCommon.GatewayUtility.ChangeServiceAccount(serviceAccount.Domain, serviceAccount.Login, GatewayCommon.GatewayUtility.DecryptPassword(serviceAccount.Password), GatewayCommon.GatewayConst.GatewayServiceName);
                     }
                     else
                     {
-                        LogManager.Info(string.Format("No service account was configured - ServiceName : {0}", "OBGatewayService"), GetType());
+                        LogManager.Info(string.Format("No service account was configured - ServiceName : {0}", GatewayCommon.GatewayConst.GatewayServiceName), GetType());
                     }
 
                 }
@@ -129,13 +128,13 @@ namespace GatewayService
                     LogManager.Info(string.Format("ConfigFile not exists - ConfigFile : {0}", GatewayCommon.GatewayConst.ConfigFile), GetType());
                 }
 
-                LogManager.Info(string.Format("End on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType());
+                LogManager.Info(string.Format("End on OnAfterInstall - ServiceName : {0}", GatewayCommon.GatewayConst.GatewayServiceName), GetType());
             }
             catch (Exception ex)
             {
                 // Errors are logged and not rethrown, so a bad account setting does not roll back
                 // the install.
-                LogManager.Error(string.Format("An error occured on OnAfterInstall - ServiceName : {0}", "OBGatewayService"), GetType(), ex);
+                LogManager.Error(string.Format("An error occured on OnAfterInstall - ServiceName : {0}", GatewayCommon.GatewayConst.GatewayServiceName), GetType(), ex);
             }
         }
 

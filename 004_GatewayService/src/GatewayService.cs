@@ -27,11 +27,11 @@ namespace GatewayService
 
             // Without CanShutdown the service never receives OnShutdown.
             this.CanShutdown = true;
-            this.ServiceName = "OBGatewayService";
+            this.ServiceName = GatewayConst.GatewayServiceName;
 
             // Logging is set up before the configuration check so that the check and later
             // constructor steps can log.
-            GatewayCommon.GatewayUtility.InitLog4net(GatewayCommon.GatewayConst.BinFolder + "\\GatewayService.exe.config");
+            GatewayCommon.GatewayUtility.InitLog4net(GatewayCommon.GatewayConst.BinFolder + GatewayCommon.GatewayConst.GatewayServiceConfigFile);
 
             GatewayCommon.GatewayUtility.CheckConfigurationFile();
 
@@ -48,7 +48,7 @@ namespace GatewayService
 
             try
             {
-                GatewayConfig config = ObjectXMLSerializer<GatewayConfig>.Load(GatewayCommon.GatewayConst.ConfigFile);               
+                ObjectXMLSerializer<GatewayConfig>.Load(GatewayCommon.GatewayConst.ConfigFile);
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace GatewayService
             try
             {
                 // This is logged on every tick, including ticks that the date guard then skips.
-                LogManager.Info(string.Format("Start DeleteSuccessDocsTimer_Elapsed from {0} - NbDaysToKeepSuccessDocuments = {1}", "Success", GatewayConfig.GatewayConfigInstance.NbDaysKeepDocs), typeof(GatewayService));
+                LogManager.Info(string.Format("Start DeleteSuccessDocsTimer_Elapsed from {0} - NbDaysToKeepSuccessDocuments = {1}", GatewayConst.SuccessFolder, GatewayConfig.GatewayConfigInstance.NbDaysKeepDocs), typeof(GatewayService));
 
                 // If a tick arrives before a full day has passed, it does nothing.
                 if (DateTime.Now < nextDeleteDate)
@@ -131,7 +131,7 @@ namespace GatewayService
             }
             finally
             {
-                LogManager.Debug(string.Format("End DeleteSuccessDocsTimer_Elapsed from {0}", "Success"), typeof(GatewayService));
+                LogManager.Debug(string.Format("End DeleteSuccessDocsTimer_Elapsed from {0}", GatewayConst.SuccessFolder), typeof(GatewayService));
             }
         }
 
