@@ -45,7 +45,7 @@ namespace GatewayUI
             base.Commit(savedState);
 
             // Log4net reads its settings from the UI's config file in the bin folder.
-            GatewayUtility.InitLog4net(GatewayConst.BinFolder + @"\GatewayUI.exe.config");
+            GatewayUtility.InitLog4net(GatewayConst.BinFolder + GatewayConst.GatewayUIConfigFile);
             CreateDatabase();
             UpdateFiles();
         }
@@ -158,15 +158,15 @@ namespace GatewayUI
         /// </summary>
         private void UpdateCaptureDetails(string captureConfigId)
         {
-            var capturdeFileDetails =
+            var oldCaptureDetailsFile =
                 Path.Combine(GatewayConst.GatewayDetailsFolder, "CaptureDetails.json");
             try
             {
                 LogManager.Info(
-                    string.Format("Start update Capture Details file : {0}", capturdeFileDetails), typeof(Installer));
+                    string.Format("Start update Capture Details file : {0}", oldCaptureDetailsFile), typeof(Installer));
                 if (!string.IsNullOrEmpty(captureConfigId))
                 {
-                    var serverDetails = GatewayDetails.Load(capturdeFileDetails);
+                    var serverDetails = GatewayDetails.Load(oldCaptureDetailsFile);
                     foreach (var message in serverDetails.GatewayMessages)
                     {
                         // Old messages begin with a 19-character timestamp, as in "yyyy-MM-dd
@@ -182,14 +182,14 @@ namespace GatewayUI
                 }
 
                 // Reached only if loading and saving succeed. An exception skips the delete.
-                GatewayUtility.DeleteFile(capturdeFileDetails);
+                GatewayUtility.DeleteFile(oldCaptureDetailsFile);
                 LogManager.Info(
-                    string.Format("End update Capture Details file : {0}", capturdeFileDetails), typeof(Installer));
+                    string.Format("End update Capture Details file : {0}", oldCaptureDetailsFile), typeof(Installer));
             }
             catch (Exception ex)
             {
                 LogManager.Error(
-                    string.Format("Error update Capture Details file : {0}", capturdeFileDetails), typeof(Installer),
+                    string.Format("Error update Capture Details file : {0}", oldCaptureDetailsFile), typeof(Installer),
                     ex);
             }
         }

@@ -464,7 +464,7 @@ namespace GatewayUI.ViewModels
                         GatewayUtility.AskReloadConfig();
 
                         // Tells other listeners that this capture's folder status has changed.
-                        MessengerInstance.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage("UpdateFoldersConfigStatus"));
+                        MessengerInstance.Send(new GalaSoft.MvvmLight.Messaging.NotificationMessage(GatewayConst.UpdateFoldersConfigStatus));
 
                         LogManager.Info("Configuration successfully saved", typeof(AbsorptionCaptureViewModel));
 
@@ -495,7 +495,7 @@ namespace GatewayUI.ViewModels
         /// </summary>
         private void SharedFoldersValidation()
         {
-            string text = string.Empty;
+            string accessErrorText = string.Empty;
             LogManager.Debug("Start validation shared folders", typeof(AbsorptionCaptureViewModel));
             for (int index = 0; index < FolderConfigurations.Count; index++)
             {
@@ -507,7 +507,7 @@ namespace GatewayUI.ViewModels
                     Password = folderConfig.NetworkConfigPassword
                 };
 
-                bool isValid = GatewayUtility.CheckFolderAccess(folderConfig.FolderPath, folderConfig.ConnectToNetworkFolder, remoteFolderParams, out text);
+                bool isValid = GatewayUtility.CheckFolderAccess(folderConfig.FolderPath, folderConfig.ConnectToNetworkFolder, remoteFolderParams, out accessErrorText);
 
                 if (!IsUniqueFolder(folderConfig.FolderPath))
                 {
@@ -518,25 +518,25 @@ namespace GatewayUI.ViewModels
                 else if (!isValid)
                 {
                     folderConfig.IsFolderValid = false;
-                    folderConfig.ErrorMessageForFolder = text;
+                    folderConfig.ErrorMessageForFolder = accessErrorText;
                     folderConfig.ErrorMessageForFolderVisibility = Visibility.Visible;
                 }
                 else if ((index > 0) && (index < FolderConfigurations.Count))
                 {
-                    bool flag = false;
-                    for (int index2 = 0; index2 < index; index2++)
+                    bool isDuplicate = false;
+                    for (int earlierIndex = 0; earlierIndex < index; earlierIndex++)
                     {
-                        if (FolderConfigurations[index2].FolderPath == folderConfig.FolderPath)
+                        if (FolderConfigurations[earlierIndex].FolderPath == folderConfig.FolderPath)
                         {
                             folderConfig.IsFolderValid = false;
                             folderConfig.ErrorMessageForFolder = GatewayCommon.Resources.Resource.GatewayUI_Absorption_FolderError;
                             folderConfig.ErrorMessageForFolderVisibility = Visibility.Visible;
-                            flag = true;
+                            isDuplicate = true;
                             break;
                         }
 
                     }
-                    if (!flag)
+                    if (!isDuplicate)
                     {
                         folderConfig.IsFolderValid = true;
                         folderConfig.ErrorMessageForFolder = string.Empty;
@@ -560,9 +560,9 @@ namespace GatewayUI.ViewModels
         /// </summary>
         private bool IsUniqueFolder(string folderPath)
         {
-            foreach (CaptureConfig captureConfigs in GatewayConfig.GatewayConfigInstance.CaptureConfigs.Except(GatewayConfig.GatewayConfigInstance.CaptureConfigs.Where(c => c.Id == _selectedCapture.Id)))
+            foreach (CaptureConfig captureConfig in GatewayConfig.GatewayConfigInstance.CaptureConfigs.Except(GatewayConfig.GatewayConfigInstance.CaptureConfigs.Where(c => c.Id == _selectedCapture.Id)))
             {
-                foreach (Folder folder in captureConfigs.Folders ?? new List<Folder>())
+                foreach (Folder folder in captureConfig.Folders ?? new List<Folder>())
                 {
                     if (folderPath == folder.Path)
                     {

@@ -491,7 +491,7 @@ namespace GatewayUI.ViewModels
             if (startServiceBackgroundWorker == null)
             {
                 startServiceBackgroundWorker = new BackgroundWorker();
-                startServiceBackgroundWorker.DoWork += new DoWorkEventHandler(StartService_DoWork);
+                startServiceBackgroundWorker.DoWork += StartService_DoWork;
             }
             startServiceBackgroundWorker.RunWorkerAsync();
         }
@@ -602,7 +602,7 @@ namespace GatewayUI.ViewModels
         }
         public void ExecuteNotifMsg(NotificationMessage notificationMessage)
         {
-            if (notificationMessage.Notification == "UpdateGatewayConfigList")
+            if (notificationMessage.Notification == GatewayConst.UpdateGatewayConfigList)
             {
                 // The reload changes collections bound to the view, so it runs on the UI thread
                 // whatever thread sent the message.

@@ -663,12 +663,11 @@ namespace GatewayUI.ViewModels
         /// </summary>
         public bool IsProxyConnectionValid(ProxyConfig proxyConfig)
         {
-            bool validation = true;
-            bool ignoreProxy = false;
+            bool keepAlive = false;
             try
             {
                 using WebClient webClient = new WebClient();
-                webClient.Proxy = DMSHelper.CreateProxy(proxyConfig,out ignoreProxy);
+                webClient.Proxy = DMSHelper.CreateProxy(proxyConfig,out keepAlive);
                 webClient.DownloadString(GatewayConst.ProxyValidationAdress);
             }
             catch (Exception)
@@ -679,7 +678,7 @@ namespace GatewayUI.ViewModels
                 });
                 return false;
             }
-            return validation;
+            return true;
         }
         public int? MaxMessageNumber
         {
@@ -1020,7 +1019,7 @@ namespace GatewayUI.ViewModels
         {
             bool isCultureChanged = false;
             bool isPrefConfigChanged = false;
-            bool isFramworkConfigChanged = false;
+            bool isProxyConfigChanged = false;
             bool isUserServiceAccountChanged = false;
             bool isDebugModeChanged = false;
 
@@ -1049,7 +1048,7 @@ namespace GatewayUI.ViewModels
                     // checked. It is written to disk only by the Save further down.
                     if (!RemoteFolderParams.CheckEqual(GatewayConfig.GatewayConfigInstance.ServiceAccount, serviceAccount))
                     {
-                        int retVal = GatewayUtility.ChangeServiceAccount(GatewayServiceDomain, GatewayServiceUser, GatewayServicePassword, "OBGatewayService");
+                        int retVal = GatewayUtility.ChangeServiceAccount(GatewayServiceDomain, GatewayServiceUser, GatewayServicePassword, GatewayConst.GatewayServiceName);
                         // A return code of 0 means the account was changed. Any other code is
                         // logged and the whole save stops, with nothing written.
                         if (retVal == 0)
@@ -1063,7 +1062,7 @@ namespace GatewayUI.ViewModels
                             LogManager.Error(string.Format("Failed to change Service account informations - returnCode = {0} - helpLink = https://docs.microsoft.com/fr-fr/windows/win32/cimwin32prov/startservice-method-in-class-win32-service?redirectedfrom=MSDN", retVal), this.GetType());
                             System.Windows.Application.Current.Dispatcher.Invoke(() =>
                             {
-                                MessageBox.Show(_mainWindow, string.Format(Resource.GatewayUI_ErrorConfigureCaptureAccountService, "OBGatewayService"), Resource.GatewayUI_Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                                MessageBox.Show(_mainWindow, string.Format(Resource.GatewayUI_ErrorConfigureCaptureAccountService, GatewayConst.GatewayServiceName), Resource.GatewayUI_Error, MessageBoxButton.OK, MessageBoxImage.Error);
                             });
                             return;
                         }
@@ -1074,16 +1073,16 @@ namespace GatewayUI.ViewModels
                     return;
                 }
 
-                var ProxyConfig = GetProxyConfig();
+                var proxyConfig = GetProxyConfig();
                 // Only a proxy that differs from the stored one, or that has none stored, is
                 // validated and tested live. An unchanged proxy skips both the field checks and the
                 // network call.
-                if (GatewayConfig.GatewayConfigInstance.ProxyConfig?.Equals(ProxyConfig) != true)
+                if (GatewayConfig.GatewayConfigInstance.ProxyConfig?.Equals(proxyConfig) != true)
                 {
-                    if (ValidateProxyParams() && IsProxyConnectionValid(ProxyConfig))
+                    if (ValidateProxyParams() && IsProxyConnectionValid(proxyConfig))
                     {
-                        GatewayConfig.GatewayConfigInstance.ProxyConfig = ProxyConfig;
-                        isFramworkConfigChanged = true;
+                        GatewayConfig.GatewayConfigInstance.ProxyConfig = proxyConfig;
+                        isProxyConfigChanged = true;
                     }
                     else
                     {
@@ -1092,10 +1091,10 @@ namespace GatewayUI.ViewModels
                 }
 
                 // A config with no culture counts as French, the same default used by InitCulture
-                // and GetNewCulture. So a missing value with French selected is not a change.
-                var actualCulture = GatewayConfig.GatewayConfigInstance.UICulture ?? "FR-FR";
-                var newCulture = GetNewCulture;
-                if (actualCulture != newCulture)
+                // and NewCulture. So a missing value with French selected is not a change.
+                var currentCulture = GatewayConfig.GatewayConfigInstance.UICulture ?? GatewayConst.LangFr;
+                var newCulture = NewCulture;
+                if (currentCulture != newCulture)
                 {
                     isCultureChanged = true;
                 }
@@ -1106,7 +1105,7 @@ namespace GatewayUI.ViewModels
 
                 // Any single change writes culture, message limit and debug mode together, so
                 // these three are always saved as a set.
-                if (isCultureChanged || isPrefConfigChanged || (isFramworkConfigChanged || isUserServiceAccountChanged || isDebugModeChanged))
+                if (isCultureChanged || isPrefConfigChanged || (isProxyConfigChanged || isUserServiceAccountChanged || isDebugModeChanged))
                 {
                     GatewayConfig.GatewayConfigInstance.UICulture = newCulture;
                     GatewayConfig.GatewayConfigInstance.MaxGatewayMessages = MaxMessageNumber.Value;
@@ -1217,7 +1216,7 @@ namespace GatewayUI.ViewModels
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void RefreshTimer(object sender, EventArgs e)
+        private void RefreshTimer_Elapsed(object sender, EventArgs e)
         {
             string idConfig = string.Empty;
 
@@ -1393,9 +1392,9 @@ namespace GatewayUI.ViewModels
                 string detailCaptureFilePath = string.Empty;
                 string detailPortalFilePath = string.Empty;
                 if (serverType == GatewayEnum.ServerType.Capture && !String.IsNullOrEmpty(idConfig))
-                    detailCaptureFilePath = Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + ".json");
+                    detailCaptureFilePath = Path.Combine(GatewayConst.CaptureDetailsFolder, idConfig + GatewayConst.jsonExtension);
                 if (serverType == GatewayEnum.ServerType.Portal && !String.IsNullOrEmpty(idConfig))
-                    detailPortalFilePath = Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + ".json");
+                    detailPortalFilePath = Path.Combine(GatewayConst.PortalDetailsFolder, idConfig + GatewayConst.jsonExtension);
 
                 var readConfigResult = (serverType == GatewayEnum.ServerType.Portal) ? GatewayUtility.ReadConfigDetailsStatus(detailPortalFilePath) : GatewayUtility.ReadConfigDetailsStatus(detailCaptureFilePath);
 
@@ -1483,19 +1482,19 @@ namespace GatewayUI.ViewModels
                 var culture = GatewayConfig.GatewayConfigInstance.UICulture != null ? GatewayConfig.GatewayConfigInstance.UICulture.ToUpper() : string.Empty;
                 switch (culture)
                 {
-                    case "EN-GB":
+                    case GatewayConst.LangEn:
                         IsEnglishSelected = true;
                         break;
-                    case "IT-IT":
+                    case GatewayConst.LangIt:
                         IsItalianSelected = true;
                         break;
-                    case "DE-DE":
+                    case GatewayConst.LangDe:
                         IsGermanSelected = true;
                         break;
-                    case "ES-ES":
+                    case GatewayConst.LangEs:
                         IsSpanishSelected = true;
                         break;
-                    case "PT-PT":
+                    case GatewayConst.LangPt:
                         IsPortgueseSelected = true;
                         break;
                     default:
@@ -1514,9 +1513,9 @@ namespace GatewayUI.ViewModels
         /// </summary>
         private void InitRefreshTimer()
         {
-            _refreshTimer = new System.Timers.Timer(1000);
-            _refreshTimer.Elapsed -= new ElapsedEventHandler(RefreshTimer);
-            _refreshTimer.Elapsed += new ElapsedEventHandler(RefreshTimer);
+            _refreshTimer = new System.Timers.Timer(GatewayConst.RefreshInterval);
+            _refreshTimer.Elapsed -= RefreshTimer_Elapsed;
+            _refreshTimer.Elapsed += RefreshTimer_Elapsed;
             _refreshTimer.Start();
         }
         private void LoadConfiguration()
@@ -1597,7 +1596,7 @@ namespace GatewayUI.ViewModels
             serverConfiguration.ConfigName = serverConfig.ConfigName;
             serverConfiguration.ServerName = serverConfig.Address;
             // UseSSL maps to "https"; otherwise the protocol is "http".
-            serverConfiguration.SelectedProtocol = serverConfig.UseSSL ? "https" : "http";
+            serverConfiguration.SelectedProtocol = serverConfig.UseSSL ? GatewayConst.ProtocolHttps : GatewayConst.ProtocolHttp;
             serverConfiguration.Port = serverConfig.Port;
             serverConfiguration.UserName = serverConfig.Login;
             serverConfiguration.PasswordPortal = serverConfig.Password;
@@ -1612,22 +1611,22 @@ namespace GatewayUI.ViewModels
             serverConfiguration.ServerName = string.Empty;
             serverConfiguration.UserName = string.Empty;
             serverConfiguration.PasswordPortal = string.Empty;
-            serverConfiguration.SelectedProtocol = "https";
+            serverConfiguration.SelectedProtocol = GatewayConst.ProtocolHttps;
         }
         /// <summary>
         /// When several flags are set, the first one in this order wins: English, Italian, German,
         /// Spanish, Portuguese. French is the default when none is set.
         /// </summary>
-        private string GetNewCulture
+        private string NewCulture
         {
             get
             {
-                var newCulture = "FR-FR";
-                if (IsEnglishSelected) newCulture = "EN-GB";
-                else if (IsItalianSelected) newCulture = "IT-IT";
-                else if (IsGermanSelected) newCulture = "DE-DE";
-                else if (IsSpanishSelected) newCulture = "ES-ES";
-                else if (IsPortgueseSelected) newCulture = "PT-PT";
+                var newCulture = GatewayConst.LangFr;
+                if (IsEnglishSelected) newCulture = GatewayConst.LangEn;
+                else if (IsItalianSelected) newCulture = GatewayConst.LangIt;
+                else if (IsGermanSelected) newCulture = GatewayConst.LangDe;
+                else if (IsSpanishSelected) newCulture = GatewayConst.LangEs;
+                else if (IsPortgueseSelected) newCulture = GatewayConst.LangPt;
                 return newCulture;
             }
         }

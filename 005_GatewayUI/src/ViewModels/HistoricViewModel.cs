@@ -6,6 +6,7 @@ using GatewayCommon.Data;
 using GatewayCommon.Helper;
 using GatewayCommon.Models.Gateway;
 using GatewayCommon.Resources;
+using GatewayCommon.Utility;
 using OpenBeeApi.Common;
 using System;
 using System.Collections.Generic;
@@ -61,11 +62,11 @@ namespace GatewayUI.ViewModels
                 // Fills once on first read. Key 2 is "All", 1 is success, 0 is error. "All" is
                 // inserted first because InitFilterObject takes the first entry as the reset
                 // value.
-                if (!listStatus.ContainsKey(2))
+                if (!listStatus.ContainsKey(GatewayConst.StatusAllValue))
                 {
-                    listStatus.Add(2, Resource.GatewayUI_ComboboxStatus_All);
-                    listStatus.Add(1, Resource.GatewayUI_ComboboxStatus_Success);
-                    listStatus.Add(0, Resource.GatewayUI_ComboboxStatus_Error);
+                    listStatus.Add(GatewayConst.StatusAllValue, Resource.GatewayUI_ComboboxStatus_All);
+                    listStatus.Add((int)GatewayEnum.HistoricItemStatus.Success, Resource.GatewayUI_ComboboxStatus_Success);
+                    listStatus.Add((int)GatewayEnum.HistoricItemStatus.Error, Resource.GatewayUI_ComboboxStatus_Error);
                 }
                 return listStatus;
             }
@@ -75,7 +76,7 @@ namespace GatewayUI.ViewModels
         /// <summary>
         /// Starts on "All", which must stay in step with key 2 in ListStatus.
         /// </summary>
-        private int selectedFilterStatus = 2;
+        private int selectedFilterStatus = GatewayConst.StatusAllValue;
 
         /// <summary>
         /// Get or Set filter status
@@ -390,7 +391,7 @@ namespace GatewayUI.ViewModels
             // Touches only error rows (Status 0) that are in the opposite state, so rows already
             // in the target state are left alone. Rows whose checkbox is hidden can still be
             // toggled, but the line below and the move ignore them.
-            foreach (var item in HistoricItems.Where(x => x.IsItemChecked == !isChecked && x.Status == 0))
+            foreach (var item in HistoricItems.Where(x => x.IsItemChecked == !isChecked && x.Status == (int)GatewayEnum.HistoricItemStatus.Error))
             {
                 item.IsItemChecked = isChecked;
             }
@@ -429,14 +430,14 @@ namespace GatewayUI.ViewModels
             {
                 LogManager.Debug("Start resending documents", GetType(), null);
 
-                var targetDir = string.Empty;
-                var sourceDir = string.Empty;
+                var targetPath = string.Empty;
+                var sourcePath = string.Empty;
                 var successMovedFilesMsg = string.Empty;
                 var fileErrorMsg = string.Empty;
                 var errorMovedFilesMsg = string.Empty;
                 var countWindowsDeletedFiles = 0;
-                var arrOfMsg = new List<string>();
-                var movedFilesListStr = new List<string>();
+                var messages = new List<string>();
+                var movedFileNames = new List<string>();
 
                 // Checked rows are split by their error text. Rows carrying the read-only error
                 // are never moved; they are only unchecked and counted in the message.
@@ -454,39 +455,39 @@ namespace GatewayUI.ViewModels
                 {
                     foreach (var historicItem in itemsToBeTreated)
                     {
-                        sourceDir = historicItem.DocumentPath;
+                        sourcePath = historicItem.DocumentPath;
 
                         try
                         {
                             // A source file that no longer exists is counted and unchecked. Its
                             // history row is kept.
-                            if (File.Exists(sourceDir))
+                            if (File.Exists(sourcePath))
                             {
-                                targetDir = CreateAbsorptionPath(sourceDir);
+                                targetPath = CreateAbsorptionPath(sourcePath);
                                 // The name is recorded before the copy, so the success count
                                 // reflects files that reached this point.
-                                movedFilesListStr.Add(Path.GetFileName(sourceDir));
+                                movedFileNames.Add(Path.GetFileName(sourcePath));
 
                                 // The steps run in order: copy, delete the source, then delete the
                                 // history row. If the source delete throws, the copy already
                                 // exists at the target and the history row remains.
-                                GatewayUtility.CopyFile(sourceDir, targetDir);
-                                GatewayUtility.DeleteFile(sourceDir);
-                                LogManager.Info(string.Format("Windows file deleted {0}", sourceDir), typeof(GatewayUtility), null);
+                                GatewayUtility.CopyFile(sourcePath, targetPath);
+                                GatewayUtility.DeleteFile(sourcePath);
+                                LogManager.Info(string.Format("Windows file deleted {0}", sourcePath), typeof(GatewayUtility), null);
                                 dataAccess.DeleteHistoricItem(historicItem.HistoricId);
                                 historicItem.IsItemChecked = false;
-                                LogManager.Info(string.Format("The file {0} was moved to the absorption folder.", Path.GetFileName(sourceDir)), typeof(HistoricViewModel), null);
+                                LogManager.Info(string.Format("The file {0} was moved to the absorption folder.", Path.GetFileName(sourcePath)), typeof(HistoricViewModel), null);
                             }
                             else
                             {
                                 countWindowsDeletedFiles++;
                                 historicItem.IsItemChecked = false;
-                                LogManager.Info(string.Format("The file {0} doesn't exist. Maybe it was deleted or moved manually.", Path.GetFileName(sourceDir)), typeof(HistoricViewModel), null);
+                                LogManager.Info(string.Format("The file {0} doesn't exist. Maybe it was deleted or moved manually.", Path.GetFileName(sourcePath)), typeof(HistoricViewModel), null);
                             }
                         }
                         catch (Exception ex)
                         {
-                            LogManager.Error(string.Format("An error occurred when moving the file {0} to the absorption folder.", Path.GetFileName(sourceDir)), typeof(HistoricViewModel), ex);
+                            LogManager.Error(string.Format("An error occurred when moving the file {0} to the absorption folder.", Path.GetFileName(sourcePath)), typeof(HistoricViewModel), ex);
                             // Rethrowing stops the loop. Rows handled earlier stay moved, later
                             // rows stay checked, and the summary message is not shown. The outer
                             // catch shows the error box instead.
@@ -494,12 +495,12 @@ namespace GatewayUI.ViewModels
                         }
                     }
 
-                    if (movedFilesListStr.Any())
+                    if (movedFileNames.Any())
                     {
                         // With one file the singular text is used. With more, the plural text gets
                         // the count.
-                        successMovedFilesMsg = movedFilesListStr.Count > 1
-                                ? string.Format(Resource.GatewayHistoricUI_HistoricMovingFilesMessage, movedFilesListStr.Count)
+                        successMovedFilesMsg = movedFileNames.Count > 1
+                                ? string.Format(Resource.GatewayHistoricUI_HistoricMovingFilesMessage, movedFileNames.Count)
                                 : Resource.GatewayHistoricUI_HistoricMovingFileMessage;
 
                         LogManager.Debug("End moving documents", GetType(), null);
@@ -539,7 +540,7 @@ namespace GatewayUI.ViewModels
 
                     if (!string.IsNullOrEmpty(successMovedFilesMsg))
                     {
-                        arrOfMsg.Add(successMovedFilesMsg + "\n");
+                        messages.Add(successMovedFilesMsg + "\n");
                     }
 
                     // When both read-only and missing files occur, one combined plural message
@@ -548,20 +549,20 @@ namespace GatewayUI.ViewModels
                     if (!string.IsNullOrEmpty(fileErrorMsg) && !string.IsNullOrEmpty(errorMovedFilesMsg))
                     {
                         int nbfiles = readOnlyItemsToTreat.Count + countWindowsDeletedFiles;
-                        arrOfMsg.Add(string.Format(Resource.GatewayHistoricUI_HistoricMovingFilesError, nbfiles));
+                        messages.Add(string.Format(Resource.GatewayHistoricUI_HistoricMovingFilesError, nbfiles));
                     }
                     else if (!string.IsNullOrEmpty(fileErrorMsg))
                     {
-                        arrOfMsg.Add(fileErrorMsg);
+                        messages.Add(fileErrorMsg);
                     }
                     else if (!string.IsNullOrEmpty(errorMovedFilesMsg))
                     {
-                        arrOfMsg.Add(errorMovedFilesMsg);
+                        messages.Add(errorMovedFilesMsg);
                     }
 
                     // The list is not reloaded here. Handled rows only have their checkbox
                     // cleared.
-                    MessageBox.Show(string.Join("\n", arrOfMsg), Resource.GatewayUI_MessageBoxTitleInformation, MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                    MessageBox.Show(string.Join("\n", messages), Resource.GatewayUI_MessageBoxTitleInformation, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 }
                 else
                 {
@@ -959,16 +960,16 @@ namespace GatewayUI.ViewModels
                 // lets it clamp NumSelectedPage, so the following query asks for a page that
                 // exists.
                 var nbPages = dataAccess.GetNumberOfPages(NbItemsPerPage, Filter);
-                List<Historic> aux = new List<Historic>();
+                List<Historic> pageItems = new List<Historic>();
 
                 TotalNbPages = nbPages;
                 // With no pages the item query is skipped and the list is emptied.
                 if (nbPages > 0)
                 {
-                    aux = dataAccess.GetHistoryItems(NbItemsPerPage, NumSelectedPage, Filter);
+                    pageItems = dataAccess.GetHistoryItems(NbItemsPerPage, NumSelectedPage, Filter);
                 }
 
-                HistoricItems = new ObservableCollection<Historic>(aux);
+                HistoricItems = new ObservableCollection<Historic>(pageItems);
 
                 LoaderVisibility = Visibility.Collapsed;
 

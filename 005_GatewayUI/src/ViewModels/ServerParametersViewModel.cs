@@ -424,13 +424,13 @@ namespace GatewayUI.ViewModels
                 // must therefore be assigned after the protocol.
                 this._selectedProtocol = value;
 
-                if (_selectedProtocol == "http")
+                if (_selectedProtocol == GatewayConst.ProtocolHttp)
                 {
-                    this.Port = _serverType == GatewayEnum.ServerType.Capture ? 8090 : 8000;
+                    this.Port = _serverType == GatewayEnum.ServerType.Capture ? GatewayConst.DefaultCapturePortHttp : GatewayConst.DefaultPortHttp;
                 }
                 else
                 {
-                    this.Port = 443;
+                    this.Port = GatewayConst.DefaultPortHttps;
                 }
 
                 this.OnPropertyChanged("SelectedProtocol");
@@ -898,7 +898,7 @@ namespace GatewayUI.ViewModels
                         // selects null, which resets the form.
                         SelectedServerConfig = ServerConfigs.FirstOrDefault();
 
-                        MessengerInstance.Send(new NotificationMessage("UpdateGatewayConfigList"));
+                        MessengerInstance.Send(new NotificationMessage(GatewayConst.UpdateGatewayConfigList));
                     }
                 }
                 else
@@ -929,7 +929,7 @@ namespace GatewayUI.ViewModels
 
             // The details file, named Id + ".json", is deleted even when no stored config matched
             // the Id.
-            GatewayUtility.DeleteFile(Path.Combine(GatewayConst.PortalDetailsFolder, SelectedServerConfig.Id + ".json"));
+            GatewayUtility.DeleteFile(Path.Combine(GatewayConst.PortalDetailsFolder, SelectedServerConfig.Id + GatewayConst.jsonExtension));
         }
 
         /// <summary>
@@ -947,7 +947,7 @@ namespace GatewayUI.ViewModels
                 LogManager.Info($"Capture configuration deleted successfully ", GetType(), null);
             }
 
-            GatewayUtility.DeleteFile(Path.Combine(GatewayConst.CaptureDetailsFolder, SelectedServerConfig.Id + ".json"));
+            GatewayUtility.DeleteFile(Path.Combine(GatewayConst.CaptureDetailsFolder, SelectedServerConfig.Id + GatewayConst.jsonExtension));
         }
 
         /// <summary>
@@ -1016,13 +1016,13 @@ namespace GatewayUI.ViewModels
             {
                 if (_serverType == GatewayEnum.ServerType.Capture && SelectedServerConfig != null)
                 {
-                    var ConfigSelected = SelectedServerConfig.Id.GetCaptureConfigById();
+                    var selectedConfig = SelectedServerConfig.Id.GetCaptureConfigById();
 
                     // The status counts as OK only if obtaining the token and unregistering both
                     // return without throwing. Any exception switches the indicators to KO in the
                     // catch below.
-                    string token = CaptureWsHelper.GetToken(ConfigSelected, true);
-                    CaptureHelper.UnRegister(ConfigSelected, token, GatewayConfig.GatewayConfigInstance.ProxyConfig);
+                    string token = CaptureWsHelper.GetToken(selectedConfig, true);
+                    CaptureHelper.UnRegister(selectedConfig, token, GatewayConfig.GatewayConfigInstance.ProxyConfig);
 
                     IsConfigurationKO = Visibility.Collapsed;
 
@@ -1031,9 +1031,9 @@ namespace GatewayUI.ViewModels
 
                 if (_serverType == GatewayEnum.ServerType.Portal && SelectedServerConfig != null)
                 {
-                    var ConfigSelected = SelectedServerConfig.Id.GetPortalConfigById();
+                    var selectedConfig = SelectedServerConfig.Id.GetPortalConfigById();
 
-                    DMSHelper.GetToken(ConfigSelected, GatewayConfig.GatewayConfigInstance.ProxyConfig);
+                    DMSHelper.GetToken(selectedConfig, GatewayConfig.GatewayConfigInstance.ProxyConfig);
 
                     IsConfigurationKO = Visibility.Collapsed;
 
@@ -1082,7 +1082,7 @@ namespace GatewayUI.ViewModels
                 {
                     // With no stored configs, the empty form defaults to https, which sets Port to
                     // 443.
-                    SelectedProtocol = "https";
+                    SelectedProtocol = GatewayConst.ProtocolHttps;
                 }
             }
             catch (Exception ex)
@@ -1111,7 +1111,7 @@ namespace GatewayUI.ViewModels
                 }
                 else
                 {
-                    SelectedProtocol = "https";
+                    SelectedProtocol = GatewayConst.ProtocolHttps;
                 }
             }
             catch (Exception ex)
@@ -1181,20 +1181,20 @@ namespace GatewayUI.ViewModels
                     }
                 }
             }
-            catch (Exception exPortal)
+            catch (Exception ex)
             {
                 IsConfigurationOK = Visibility.Collapsed;
                 IsConfigurationKO = Visibility.Visible;
                 IsOpenAbsorptionWindowEnabled = false;
 
-                LogManager.Error("An error occurred while saving configuration", GetType(), exPortal);
+                LogManager.Error("An error occurred while saving configuration", GetType(), ex);
 
                 // Get error message
                 string errorMessage = string.Format(Resource.GatewayUI_ErrorConnectionServer, _serverType == GatewayEnum.ServerType.Portal ? Resource.GatewayUI_Portal : Resource.GatewayUI_Capture);
                 // The exception's own message replaces the generic server text when it has one.
-                if (exPortal.Message != null)
+                if (ex.Message != null)
                 {
-                    errorMessage = exPortal.Message;
+                    errorMessage = ex.Message;
                 }
 
                 // The message box goes through the dispatcher because this handler runs on the
@@ -1266,7 +1266,7 @@ namespace GatewayUI.ViewModels
                 GatewayUtility.AskReloadConfig();
 
                 // On envoie un filemessage dans le tab principal afin de recharger la liste des gateways
-                MessengerInstance.Send(new NotificationMessage("UpdateGatewayConfigList"));
+                MessengerInstance.Send(new NotificationMessage(GatewayConst.UpdateGatewayConfigList));
                 gatewayVM.GatewayId = GatewayConfig.GatewayConfigInstance.GatewayId;
                 // Portal saves set SelectedConfigIndex to 0, and capture saves set it to 1.
                 gatewayVM.SelectedConfigIndex = 0;
@@ -1329,7 +1329,7 @@ namespace GatewayUI.ViewModels
 
                 GatewayUtility.AskReloadConfig();
 
-                MessengerInstance.Send(new NotificationMessage("UpdateGatewayConfigList"));
+                MessengerInstance.Send(new NotificationMessage(GatewayConst.UpdateGatewayConfigList));
                 gatewayVM.GatewayId = GatewayConfig.GatewayConfigInstance.GatewayId;
                 gatewayVM.SelectedConfigIndex = 1;
             }
@@ -1418,7 +1418,7 @@ namespace GatewayUI.ViewModels
                     ConfigName = ConfigName,
                     Address = ServerName,
                     Port = this.Port,
-                    UseSSL = SelectedProtocol != "http",
+                    UseSSL = SelectedProtocol != GatewayConst.ProtocolHttp,
                     Login = UserName,
                     Password = _passwordPortal,
                     Timeout = GatewayConst.DefaultTimeout
@@ -1430,14 +1430,14 @@ namespace GatewayUI.ViewModels
             {
                 // Editing a portal config clones the stored one, so fields not shown in the form,
                 // such as the API key, carry over. Only the UI fields are overwritten.
-                ServerConfig gatewayConfig = SelectedServerConfig.Id.GetPortalConfigById().Clone() as ServerConfig;
-                gatewayConfig.ConfigName = ConfigName;
-                gatewayConfig.Address = ServerName;
-                gatewayConfig.Port = this.Port;
-                gatewayConfig.UseSSL = SelectedProtocol != "http";
-                gatewayConfig.Login = UserName;
-                gatewayConfig.Password = _passwordPortal;
-                return gatewayConfig;
+                ServerConfig portalConfig = SelectedServerConfig.Id.GetPortalConfigById().Clone() as ServerConfig;
+                portalConfig.ConfigName = ConfigName;
+                portalConfig.Address = ServerName;
+                portalConfig.Port = this.Port;
+                portalConfig.UseSSL = SelectedProtocol != GatewayConst.ProtocolHttp;
+                portalConfig.Login = UserName;
+                portalConfig.Password = _passwordPortal;
+                return portalConfig;
             }
 
             // New capture config 
@@ -1448,11 +1448,11 @@ namespace GatewayUI.ViewModels
                     ConfigName = ConfigName,
                     Address = ServerName,
                     Port = this.Port,
-                    UseSSL = SelectedProtocol != "http",
+                    UseSSL = SelectedProtocol != GatewayConst.ProtocolHttp,
                     Login = UserName,
                     Password = _passwordPortal,
                     Timeout = GatewayConst.DefaultTimeout,
-                    PathOM = @"C:\Program Files (x86)\Common Files\Sage\Objets métiers\objets100c.dll",
+                    PathOM = GatewayConst.DefaultSageDLLPath,
                     ProcessFoldersWaitTime = GatewayConst.DefaultProcessFoldersWaitTime,
                     ImportSleepingAccounts = this.ImportSleepingAccounts,
                     KeepSuccessFiles = false
@@ -1470,7 +1470,7 @@ namespace GatewayUI.ViewModels
                     ConfigName = ConfigName,
                     Address = ServerName,
                     Port = this.Port,
-                    UseSSL = SelectedProtocol != "http",
+                    UseSSL = SelectedProtocol != GatewayConst.ProtocolHttp,
                     Login = UserName,
                     Password = _passwordPortal,
                     Id = SelectedServerConfig.Id,
@@ -1864,7 +1864,7 @@ namespace GatewayUI.ViewModels
         public void ExecuteNotifMsg(NotificationMessage notificationMessage)
         {
             // Notification for changing Folder Configuration state
-            if (notificationMessage.Notification == "UpdateFoldersConfigStatus" && _serverType == GatewayEnum.ServerType.Capture)
+            if (notificationMessage.Notification == GatewayConst.UpdateFoldersConfigStatus && _serverType == GatewayEnum.ServerType.Capture)
             {
                 DisplayAbsorptionStatus();
             }

@@ -16,10 +16,10 @@ namespace GatewayUI.Views
         public AboutUC()
         {
             InitializeComponent();
-            DispalyProductInfo();
+            DisplayProductInfo();
         }
 
-        private void DispalyProductInfo()
+        private void DisplayProductInfo()
         {
             labelVersion.Content = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileMajorPart +
                                    "." + FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileMinorPart + "." +
